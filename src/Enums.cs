@@ -8,4 +8,12 @@ namespace selbevex
     {
         gametype = 0,
     };
+
+    /// <summary>
+    /// Values of Game1.currentmode that are named in the code.
+    /// </summary>
+    public static class Modeoption
+    {
+        public const int automationControl = 2;
+    }
 }

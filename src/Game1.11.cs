@@ -372,7 +372,7 @@ namespace selbevex
 			}
 		}
 
-		public void AddMenuItem(TextureUnit mimg, string mtext, string msubtext, MenuAction menuAction, short marg, short mtbox, bool isContext)
+		public void AddMenuItem(TextureUnit mimg, string mtext, string msubtext, MenuAction menuAction, short marg, short mtbox, bool isContext = false)
 		{
 			AddMenuItem(mimg, mtext, msubtext, menuAction, marg, mtbox, isContext, -1);
 		}
@@ -452,7 +452,7 @@ namespace selbevex
 		{
 			GuideReplacement(Title, Message, Text, KBenabled, (string)null, Buttons);
 		}
-		void GuideReplacement(string Title, string Message, string Text, bool KBenabled, string ImageName, GRButtons[] Buttons)
+		void GuideReplacement(string Title, string Message, string Text, bool KBenabled, string ImageName, params GRButtons[] Buttons)
 		{
             contextmenu_popup_body_image = null;
 			if (ImageName != null)

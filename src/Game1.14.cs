@@ -802,7 +802,7 @@ namespace selbevex
 		private Color AlphaByteToColor(byte ac)
 		{
 			// This gives white with the given alpha, so it acts as a transparency-only tint.
-			return (new Color(255, 255, 255, ac));
+			return (new Color(255, 255, 255, (int)ac));
 		}
 
 	}

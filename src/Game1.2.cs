@@ -681,7 +681,7 @@ namespace selbevex
             catch { };
 
             // now load credits data
-            using (StreamReader reader = new StreamReader("NonPackContent\\credits.txt"))
+            using (StreamReader reader = new StreamReader("NonPackContent/credits.txt"))
             {
                 // The credits file is read from a plain folder outside the content pipeline, with
                 // the build text placed ahead of it.

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.Linq;
-using SOLNORIAExtend;
+using MNCExtend;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -226,10 +226,10 @@ namespace selbevex
 
                 if (quitGame == true)
                 {
-                    // quit is set before the sound stops and the thread aborts, so code in
-                    // SOLNORIAExtend can see the shutdown while it runs; it is set again just
+                    // quit is set before the sound stops and the threads end, so code in
+                    // MNCExtend can see the shutdown while it runs; it is set again just
                     // before Exit.
-                    SOLNORIAExtend.content.quit = true;
+                    MNCExtend.content.quit = true;
 
                     playMode = false;
                     creditsmode = false;
@@ -247,12 +247,12 @@ namespace selbevex
 
                     networkclass.StopNetwork();
 
-                    // Both worker threads are aborted before Exit, because each loops until
+                    // Both worker threads are joined before Exit, because each loops until
                     // quitGame and could still be holding sound instances.
-                    playThread.Abort();
-                    auditionall.Abort();
+                    playThread.Join();
+                    auditionall.Join();
 
-                    SOLNORIAExtend.content.quit = true;
+                    MNCExtend.content.quit = true;
                     // all subthreads must be aborted OR dispose of their SE instances in exit code!
 
                     Exit();
@@ -351,6 +351,7 @@ namespace selbevex
                 // request runs PlayCore once.
                 while (!FIREplay)
                 {
+                    if (quitGame) return;
                     // while menu just sleep to relieve stress.
                     Thread.Sleep(5);
                 }
@@ -746,6 +747,7 @@ namespace selbevex
                 Thread.CurrentThread.IsBackground = true;
                 while (!fireAudition)
                 {
+                    if (quitGame) return;
                     Thread.Sleep(5);
                 }
                 Thread.CurrentThread.IsBackground = false;

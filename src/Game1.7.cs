@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Net;
 using System.IO;
 using IOPath=System.IO.Path;
-using MNCSynth;
-using DFSRender;
 using Microsoft.Xna.Framework.Storage;
 
 

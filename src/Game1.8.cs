@@ -889,7 +889,7 @@ namespace selbevex
         {
             // Demo songs are read from the "C" folder as .txt files, which sends DoLoadGame down
             // its FileStream path.
-            string newname = "C\\"+demoname+".txt";
+            string newname = "C/"+demoname+".txt";
             DoLoadGame(newname);
         }
 
@@ -1031,7 +1031,7 @@ namespace selbevex
         /// </summary>
         public void PullInHistoric(int dummy)
         {
-            DirectoryInfo thehdir = new DirectoryInfo(this.Content.RootDirectory + "\\historic");
+            DirectoryInfo thehdir = new DirectoryInfo(this.Content.RootDirectory + "/historic");
             if (!thehdir.Exists)
             {
                 throw new DirectoryNotFoundException();
@@ -1041,9 +1041,9 @@ namespace selbevex
             {
                 string fullpath = thehfile.FullName;
                 string filname = "";
-                // Keeps only the file name after the last backslash, so the save goes into
+                // Keeps only the file name after the last path separator, so the save goes into
                 // OldSongs rather than the full source path.
-                string[] pathsplit = fullpath.Split(Convert.ToChar("\\"));
+                string[] pathsplit = fullpath.Split(Path.DirectorySeparatorChar);
                 filname = pathsplit[pathsplit.Length-1];
                 DoLoadGame(fullpath);
                 DoSaveGame("OldSongs\\"+filname.Replace("EZo", "ez4"));

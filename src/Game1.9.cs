@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Audio;
-using sd3newplay;
 
 using EZStorage;
 
@@ -201,7 +200,7 @@ namespace selbevex
                 MasterSong.CleanSong();
                 MasterSong.DoSongEnd();
             }
-            using (FileStream demoStream = new FileStream("C\\demo1.txt", FileMode.Open, FileAccess.Read))
+            using (FileStream demoStream = new FileStream("C/demo1.txt", FileMode.Open, FileAccess.Read))
             {
                 MasterSong.LoadSong(demoStream);
             }
@@ -821,7 +820,7 @@ namespace selbevex
         {
             if (packnum == -1)
             {
-                spriteBatch.Draw(blankpackimg, iconpos, new Color(128, 128, 128, bright));
+                spriteBatch.Draw(blankpackimg, iconpos, new Color(128, 128, 128, (int)bright));
             }
             else
             {
@@ -831,7 +830,7 @@ namespace selbevex
                 }
                 else
                 {
-                    spriteBatch.Draw(allpackimg, iconpos, new Rectangle(packnum * (128 * scalefactor), packtype * (64 * scalefactor), (128), (64)), new Color(128, 128, 128, bright), 0, new Vector2(0, 0), 1, SpriteEffects.None, 0);
+                    spriteBatch.Draw(allpackimg, iconpos, new Rectangle(packnum * (128 * scalefactor), packtype * (64 * scalefactor), (128), (64)), new Color(128, 128, 128, (int)bright), 0, new Vector2(0, 0), 1, SpriteEffects.None, 0);
                 }
             }
         }

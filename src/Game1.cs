@@ -16,7 +16,7 @@ using Microsoft.Xna.Framework.Net;
 
 using System.Runtime.InteropServices;
 using EZStorage;
-using Xbox360Game1;
+using MNCExtend.textureStor;
 
 namespace selbevex {
 	/// <summary>
@@ -62,7 +62,7 @@ namespace selbevex {
 		bool HighDetail = false;
 		bool hidefoption = false;
 		
-		string StorageContainerTitleLocation = "";
+		static string StorageContainerTitleLocation = "";
 
 		/** settings save 27 01 2011 rollout **/
 		bool alreadyloadedsettingsonce = false;
@@ -919,8 +919,8 @@ namespace selbevex {
 		byte blurFactor2;	
 
 		/// XNA 4.0 changes 18.3.11
-		SOLNORIAExtend.ExtendedContentManager contentManager;
-		SOLNORIAExtend.ExtendedContentManager WavImg;
+		MNCExtend.ExtendedContentManager contentManager;
+		MNCExtend.ExtendedContentManager WavImg;
 
 		Microsoft.Xna.Framework.Content.ContentManager CreditsCPL;
 
@@ -976,7 +976,7 @@ namespace selbevex {
 		GraphicsDeviceManager graphics;
 		
 		SpriteBatch COREspriteBatch;
-		SOLNORIAExtend.ExtendedSpriteBatch spriteBatch;
+		MNCExtend.ExtendedSpriteBatch spriteBatch;
 		
 		SpriteBatch FxSpriteBatch;
 

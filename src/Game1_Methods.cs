@@ -25,7 +25,7 @@ namespace selbevex
             ThreadCurrentThreadSetProcessorAffinity(3);
 
             string filepath = Path.Combine(Game1.StorageContainerTitleLocation, "NonPackContent\\WaveNameImg.txt");
-            filepath = "NonPackContent\\WaveNameImg.txt";
+            filepath = "NonPackContent/WaveNameImg.txt";
 
             // Each line is expected as "name = x y w h"; a line without "=" or with fewer than
             // four numbers throws here.
@@ -458,7 +458,7 @@ namespace selbevex
                 path = Game1.StorageContainerTitleLocation;
 #region cont
                 string filepath = path;
-                filepath = filepath + "\\";
+                filepath = filepath + "/";
                 filepath = filepath  + foldername[loop];
 
                 filepath = filepath + ".txt";
@@ -528,7 +528,7 @@ namespace selbevex
 
             filepath2 = "M\\" + foldername[st] + "_" + packfolders[st,st2];
 
-            if (System.IO.File.Exists("WavImg\\\\" + filepath2 + ".xnb") == true)
+            if (System.IO.File.Exists(("WavImg/" + filepath2 + ".xnb").Replace('\\', '/')) == true)
             {
               // The image is loaded before GetVisData, which reads its pixels and needs it to be
               // present.
@@ -607,7 +607,7 @@ namespace selbevex
         /// </summary>
         void LoadLanguage(int langid)
         {
-            string path = "C\\Languages\\" + languagelistarray[langid] + ".txt";
+            string path = "C/Languages/" + languagelistarray[langid] + ".txt";
 
             if (System.IO.File.Exists(path) == true)
             {
@@ -636,9 +636,9 @@ namespace selbevex
             if (LSNpack <= mxPack[LSNst] && LSNpack > -1 && LSNst > -1)
             {
                 string path = "";
-                    path = "C\\PackLoopNames";
+                    path = "C/PackLoopNames";
 
-                path = path + "\\" + foldername[LSNst] + "_" + packfolders[LSNst, LSNpack] + ".txt";
+                path = path + "/" + foldername[LSNst] + "_" + packfolders[LSNst, LSNpack] + ".txt";
 
                 FileStream fstream = new FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 StreamReader sreader = new StreamReader(fstream);
@@ -831,7 +831,7 @@ namespace selbevex
         /// </summary>
         private byte[] LoadPCM(string filename)
         {
-            FileStream fileStream = File.OpenRead(Content.RootDirectory + "\\" + filename);
+            FileStream fileStream = File.OpenRead(Content.RootDirectory + "/" + filename);
             byte[] buffer = new byte[fileStream.Length];
             fileStream.Read(buffer, 0, buffer.Length);
             return buffer;

@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Storage;
 
 using MNCExtend;
-using CMD;
 #endregion
 
 namespace selbevex

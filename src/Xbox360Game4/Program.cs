@@ -10,7 +10,7 @@ namespace Xbox360Game4
 
             if (RunMe) {//Test mode, use debug catcher
                 try {
-                    using (Game1 game = new Game1()) { game.Run(); }
+                    using (Game1 game = new Game1()) { game.Components.Add(new KeyboardGamePad(game)); game.Run(); }
                 } catch (Exception e) {
                     //The handling in Game1.cs should have taken care of it, just trap and die here
                     if (Game1.quitGame == true) { return; }
@@ -21,7 +21,7 @@ namespace Xbox360Game4
                     Game1.rememberFilename = out_filename;
                     Game1.DoSaveSettings();
 
-                    using (CrashDebugGame game2 = new CrashDebugGame(e)) { game2.Run(); }
+                    using (CrashDebugGame game2 = new CrashDebugGame(e)) { game2.Components.Add(new KeyboardGamePad(game2)); game2.Run(); }
                 }
             } else {//Live mode, no debug catcher
                 using (Game1 game3 = new Game1()) { game3.Run(); }
