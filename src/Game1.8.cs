@@ -437,11 +437,10 @@ namespace selbevex
             {
                 case 0: // quit the game
                 {
-                    // Quitting first runs the credits from position 0. quitGame is only set here.
+                    // Quitting first runs the credits from position 0; their end sets quitGame.
                     creditsmode = true;
                     CreditsModePosition = 0;
                     quitmode = true;
-                    quitGame = true;   
                 }
                 break;
                 case 1: // back to the editor
