@@ -374,8 +374,6 @@ namespace selbevex
 
             fileStream.Close();
 
-            SongLength = l;
-            
             checkBPM();
             loadingSong.CleanSong();
             loadingSong.getSongEnd();

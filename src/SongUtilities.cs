@@ -450,9 +450,9 @@ namespace selbevex {
             if (fs != null) {
                 return fs;
             } else {
-                // With no file list, the caller gets a single "No Files..." entry instead of null.
+                // With no file list, the caller gets a single "No files..." entry instead of null.
                 DirObject dn = new DirObject();
-                dn.Filename = "No Files...";
+                dn.Filename = "No files...";
                 dn.DateModified = Convert.ToDateTime("01/01/1970");
                 dn.DateCreated = Convert.ToDateTime("01/01/1970");
                 dn.Details = "";

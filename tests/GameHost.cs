@@ -223,18 +223,41 @@ namespace selbevex.Tests
             SDL_JoystickUpdate();
         }
 
-        /// <summary>Presses and releases a button, a few frames each, as a player does.</summary>
+        static readonly Microsoft.Xna.Framework.Input.Buttons[] asButtons = {
+            Microsoft.Xna.Framework.Input.Buttons.A, Microsoft.Xna.Framework.Input.Buttons.B,
+            Microsoft.Xna.Framework.Input.Buttons.X, Microsoft.Xna.Framework.Input.Buttons.Y,
+            Microsoft.Xna.Framework.Input.Buttons.Back, Microsoft.Xna.Framework.Input.Buttons.BigButton,
+            Microsoft.Xna.Framework.Input.Buttons.Start, Microsoft.Xna.Framework.Input.Buttons.LeftStick,
+            Microsoft.Xna.Framework.Input.Buttons.RightStick, Microsoft.Xna.Framework.Input.Buttons.LeftShoulder,
+            Microsoft.Xna.Framework.Input.Buttons.RightShoulder, Microsoft.Xna.Framework.Input.Buttons.DPadUp,
+            Microsoft.Xna.Framework.Input.Buttons.DPadDown, Microsoft.Xna.Framework.Input.Buttons.DPadLeft,
+            Microsoft.Xna.Framework.Input.Buttons.DPadRight, Microsoft.Xna.Framework.Input.Buttons.LeftTrigger,
+            Microsoft.Xna.Framework.Input.Buttons.RightTrigger };
+
+        /// <summary>Whether the game's own input state (read each frame in UpdateInput) shows the button.</summary>
+        public static bool Seen(int button)
+        {
+            return GameHost.Get<Microsoft.Xna.Framework.Input.GamePadState>("currentState").IsButtonDown(asButtons[button]);
+        }
+
+        /// <summary>
+        /// Presses a button until the game has read it, then releases it until the game has read
+        /// that too, as a player does. The game may wait for the release inside its update (its
+        /// WaitForReleased), so this waits on the game's input state, not on frames.
+        /// </summary>
         public static void Tap(int button)
         {
             Set(button, true);
-            GameHost.Frames(3);
+            GameHost.WaitFor(() => Seen(button), 30);
             Set(button, false);
-            GameHost.Frames(3);
+            GameHost.WaitFor(() => !Seen(button), 30);
+            GameHost.Frames(2);
         }
 
         public static void Hold(int button, int frames)
         {
             Set(button, true);
+            GameHost.WaitFor(() => Seen(button), 30);
             GameHost.Frames(frames);
             Set(button, false);
             GameHost.Frames(3);
