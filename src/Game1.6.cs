@@ -315,7 +315,7 @@ namespace selbevex
                     }
                     if (justReleased("Y")) {
                         TheButtonThatCausedTheMenuToOpen = "Y";
-                        currentMenuPos = 0;
+                        currentcmMenuPos = 0;
                         // Every context menu opens at the top of its list. The menu is anchored at
                         // the cursor cell, using 128-pixel columns and 64-pixel rows from an
                         // origin of (209, 120).

@@ -882,6 +882,7 @@ namespace selbevex
             hasreleasedsinceentry = false;
             if (copyStartX > -1 && copyEndX > -1)
             {
+                AutomationChannel = cursY;
                 // The copy range is ordered so that start is not after end.
                 if (copyEndX < copyStartX)
                 {
@@ -895,7 +896,6 @@ namespace selbevex
                 AutomationStartPos = copyStartX * 4;
                 AutomationEndValue = MasterSong.Block[copyEndX, AutomationChannel].Automation[0].end;
                 AutomationEndPos = (copyEndX * 4) + 4;
-                AutomationChannel = cursY;
             }
 
         }

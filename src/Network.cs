@@ -619,7 +619,7 @@ namespace selbevex
                     if (!sender.IsLocal)
                     {
                         int whatisthis = -1;
-                        while (whatisthis != 99 && (packetReader.Position <= packetReader.Length && packetReader.Length>0))
+                        while (whatisthis != 99 && (packetReader.Position < packetReader.Length && packetReader.Length>0))
                         {
 
                             try
@@ -667,7 +667,7 @@ namespace selbevex
                                             }
                                             else
                                             {
-                                                string filename = Path.GetFileName(tmpSongData.Name);
+                                                string filename = Path.GetFileName(tmpSongData.Name.Replace('\\', '/'));
                                                 if (Network.Right(filename, 4) != ".EZ5") { filename += ".EZ5"; }
                                                 Game1.saveDeviceBuildPath("SelbeVex", "ReceivedSongs");
                                                 Game1.saveDevice.CreateDirectory("SelbeVex", "ReceivedSongs");

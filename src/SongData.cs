@@ -388,8 +388,8 @@ namespace selbevex
             packetWriter.Write(Blurb ?? "");
             packetWriter.Write(Author);
             packetWriter.Write(Name);
-            packetWriter.Write(Game1.ec_userid);
-            packetWriter.Write(Game1.ec_authcode);
+            packetWriter.Write(Game1.ec_userid ?? "");
+            packetWriter.Write(Game1.ec_authcode ?? "");
             //publish it to the ON-LINE OTHER user
             for (int C = 0; C <= 9; C++)
             {

@@ -330,7 +330,7 @@ namespace selbevex {
             cb.InitValues();
             // The tail is captured from the input before anything is written, so the insert cannot
             // overwrite it.
-            cb = MakeCopyBuffer(inputsong, pastePosition, 299 - pastePosition, y1, y2);
+            cb = MakeCopyBuffer(inputsong, pastePosition, 299, y1, y2);
 
             int bufferPointer = -1;
 
@@ -357,7 +357,7 @@ namespace selbevex {
 
             SongData cb = new SongData();
             cb.InitValues();
-            cb = MakeCopyBuffer(inputsong, newStart, 299 - newStart, y1, y2);
+            cb = MakeCopyBuffer(inputsong, newStart, 299, y1, y2);
 
             int bufferPointer = -1;
 

@@ -197,6 +197,7 @@ namespace selbevex.Tests
         [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport(Sdl)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
         [DllImport(Sdl)] static extern void SDL_JoystickUpdate();
+        [DllImport(Sdl)] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
 
         public const int A = 0, B = 1, X = 2, Y = 3, Back = 4, Start = 6, LeftStick = 7, RightStick = 8,
             LB = 9, RB = 10, Up = 11, Down = 12, Left = 13, Right = 14, LT = 15, RT = 16;
@@ -204,9 +205,29 @@ namespace selbevex.Tests
 
         internal static void Attach()
         {
-            joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
-            SDL_JoystickSetVirtualAxis(joystick, 4, short.MinValue);
-            SDL_JoystickSetVirtualAxis(joystick, 5, short.MinValue);
+            joystick = Plug(out int index);
+        }
+
+        /// <summary>Plugs in another pad (SDL device index out) and returns its handle.</summary>
+        public static IntPtr Plug(out int index)
+        {
+            index = SDL_JoystickAttachVirtual(1, 6, 15, 0);
+            IntPtr pad = SDL_JoystickOpen(index);
+            SDL_JoystickSetVirtualAxis(pad, 4, short.MinValue);
+            SDL_JoystickSetVirtualAxis(pad, 5, short.MinValue);
+            SDL_JoystickUpdate();
+            return pad;
+        }
+
+        public static void Unplug(int index)
+        {
+            SDL_JoystickDetachVirtual(index);
+            SDL_JoystickUpdate();
+        }
+
+        public static void SetOn(IntPtr pad, int button, bool down)
+        {
+            SDL_JoystickSetVirtualButton(pad, button, (byte)(down ? 1 : 0));
             SDL_JoystickUpdate();
         }
 
