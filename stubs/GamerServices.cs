@@ -181,7 +181,8 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
     }
 
-    // Pumps the stand-ins once a frame: hands game invites left by other running copies to NetworkSession.
+    // Pumps the stand-ins once a frame: runs the callbacks of answered message boxes and hands game
+    // invites left by other running copies to NetworkSession.
     public class GamerServicesComponent : GameComponent
     {
         public GamerServicesComponent(Game game) : base(game)
