@@ -17,10 +17,7 @@ namespace EZStorage
     {
         English,
         French,
-        Spanish,
-        German,
-        Italian,
-        Japanese
+        Spanish
     }
 
     public static class EZStorageSettings
