@@ -1072,7 +1072,7 @@ namespace selbevex
 
             // sometimes, when holding down the buttons on a slow pc, a combination of the left, right, up and down controls pass and count as ABYX
             // so this code resets the clicks back asap
-            if (currentState.DPad.ToString() != "{DPad:None}" || currentState.ThumbSticks.Left.X < -0.2f || currentState.ThumbSticks.Left.X > 0.2f
+            if (currentState.DPad != new GamePadDPad() || currentState.ThumbSticks.Left.X < -0.2f || currentState.ThumbSticks.Left.X > 0.2f
                  || currentState.ThumbSticks.Left.Y < -0.2f || currentState.ThumbSticks.Left.Y > 0.2f || currentState.ThumbSticks.Right.X < -0.2f
                  || currentState.ThumbSticks.Right.X > 0.2f || currentState.ThumbSticks.Right.Y < -0.2f || currentState.ThumbSticks.Right.Y > 0.2f)
             {

@@ -149,6 +149,21 @@ namespace selbevex.Tests
             Assert.Equal(10, Game1.MasterSong.SongLength);
         }
 
+        /// <summary>Jobs 7 and 9: two quick taps of A open the insert menu; two of B on a filled cell delete its block.</summary>
+        [Fact]
+        public void DoubleTapsOfAOpenTheInsertMenuAndOfBDeleteTheBlock()
+        {
+            Editor();
+            GameHost.Run(g => { Place(3, 1, 4, 1); Place(4, 1, 5, 1); GameHost.Set("cursX", 3); GameHost.Set("cursY", 1); });
+            Taps(Pad.A, 2);
+            Assert.Equal(new[] { 3, 7 }, new[] { Game1.currentmode, Menu() });
+
+            Editor();
+            GameHost.Run(g => { Place(3, 1, 4, 1); Place(4, 1, 5, 1); GameHost.Set("cursX", 3); GameHost.Set("cursY", 1); });
+            Taps(Pad.B, 2);
+            Assert.Equal(new[] { -1, 5 }, new[] { L(3, 1), L(4, 1) });
+        }
+
         [Fact]
         public void CopyMenuCopiesTheAreaAndClearsOrCollapsesIt()
         {
