@@ -437,10 +437,11 @@ namespace selbevex
             {
                 case 0: // quit the game
                 {
-                    // Quitting first runs the credits from position 0; their end sets quitGame.
+                    // Quitting sets the credits to position 0. quitGame is set here and at the credits' end.
                     creditsmode = true;
                     CreditsModePosition = 0;
                     quitmode = true;
+                    quitGame = true;   
                 }
                 break;
                 case 1: // back to the editor
