@@ -151,10 +151,9 @@ namespace selbevex.Tests
             {
                 Game1.rememberSong = true;
                 Game1.currentDirectory = "";
-                // Program.Main's catch, as written.
-                string out_filename = Game1.saveDeviceBuildPath("SelbeVex", "Crash.EZ5");
-                Game1.saveDevice.Save("SelbeVex", out_filename, Game1.MasterSong.SaveSong);
-                Game1.rememberFilename = out_filename;
+                // The song and settings as a crash leaves them (job 4's run test sees the crash write them).
+                Game1.saveDevice.Save("SelbeVex", "Crash.EZ5", Game1.MasterSong.SaveSong);
+                Game1.rememberFilename = "Crash.EZ5";
                 Game1.DoSaveSettings();
                 // The next start.
                 Game1.MasterSong.ClearSong();

@@ -9,6 +9,8 @@ namespace Xbox360Game4
             const Boolean RunMe = true;
 
             if (RunMe) {//Test mode, use debug catcher
+                //Keep GL loaded for the whole process: the crash game reuses the GL entry points the first game loaded
+                foreach (string gl in new[] { "libGL.so.1", "libEGL.so.1", "libGLdispatch.so.0" }) { System.Runtime.InteropServices.NativeLibrary.TryLoad(gl, out _); }
                 try {
                     using (Game1 game = new Game1()) { game.Components.Add(new KeyboardGamePad(game)); game.Run(); }
                 } catch (Exception e) {
