@@ -153,13 +153,16 @@ namespace selbevex.Tests
         [Fact]
         public void DoubleTapsOfAOpenTheInsertMenuAndOfBDeleteTheBlock()
         {
-            Editor();
-            GameHost.Run(g => { Place(3, 1, 4, 1); Place(4, 1, 5, 1); GameHost.Set("cursX", 3); GameHost.Set("cursY", 1); });
+            void OnAFilledCell()
+            {
+                Editor();
+                GameHost.Run(g => { Place(3, 1, 4, 1); Place(4, 1, 5, 1); GameHost.Set("cursX", 3); GameHost.Set("cursY", 1); });
+            }
+            OnAFilledCell();
             Taps(Pad.A, 2);
             Assert.Equal(new[] { 3, 7 }, new[] { Game1.currentmode, Menu() });
 
-            Editor();
-            GameHost.Run(g => { Place(3, 1, 4, 1); Place(4, 1, 5, 1); GameHost.Set("cursX", 3); GameHost.Set("cursY", 1); });
+            OnAFilledCell();
             Taps(Pad.B, 2);
             Assert.Equal(new[] { -1, 5 }, new[] { L(3, 1), L(4, 1) });
         }
