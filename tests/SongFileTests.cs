@@ -102,6 +102,15 @@ namespace selbevex.Tests
         [Fact]
         public void ToggledOptionAndSettingsAreSavedAndReadBack()
         {
+            // The defaults that the saved settings differ from, and that the test leaves behind.
+            void Defaults()
+            {
+                Game1.rememberSong = true;
+                GameHost.Set("crosshair", false);
+                GameHost.Set("vlramp", 1f);
+                Game1.currentDirectory = "";
+                GameHost.Get<bool[]>("contextmenu_popup_dont_show")[49] = false;
+            }
             GameHost.ToEditor();
             try
             {
@@ -113,11 +122,7 @@ namespace selbevex.Tests
                     Game1.currentDirectory = "SharedSongs";
                     GameHost.Get<bool[]>("contextmenu_popup_dont_show")[49] = true;
                     GameHost.Call("ToggleRememberSong", 0);
-                    Game1.rememberSong = true;
-                    GameHost.Set("crosshair", false);
-                    GameHost.Set("vlramp", 1f);
-                    Game1.currentDirectory = "";
-                    GameHost.Get<bool[]>("contextmenu_popup_dont_show")[49] = false;
+                    Defaults();
                     GameHost.Set("alreadyloadedsettingsonce", true);
                     GameHost.Call("DoLoadSettings");
                 });
@@ -132,11 +137,7 @@ namespace selbevex.Tests
             {
                 GameHost.Run(g =>
                 {
-                    Game1.rememberSong = true;
-                    GameHost.Set("crosshair", false);
-                    GameHost.Set("vlramp", 1f);
-                    Game1.currentDirectory = "";
-                    GameHost.Get<bool[]>("contextmenu_popup_dont_show")[49] = false;
+                    Defaults();
                     Game1.DoSaveSettings();
                 });
             }
