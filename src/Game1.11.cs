@@ -170,7 +170,7 @@ namespace selbevex
 			hasreleasedsinceentry = false;
 			if (copyStartX > -1 && copyEndX > -1)
 			{
-
+				AutomationChannel = cursY;
 				if (copyEndX < copyStartX)
 				{
 					int tempvar = copyStartX; copyStartX = copyEndX; copyEndX = tempvar;
@@ -183,8 +183,6 @@ namespace selbevex
 
                 AutomationEndValue = MasterSong.Block[copyEndX, AutomationChannel].Automation[0].end;
                 AutomationEndPos = (copyEndX * 4) + 4;
-
-				AutomationChannel = cursY;
 			}
 		}
 		private void DeleteCopyArea(int dummy)

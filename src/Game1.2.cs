@@ -256,9 +256,7 @@ namespace selbevex
                     //code for fast sin3
                     overrideMsg = "Trick: Half Sine 1/4 High";
                     overrideMsgcount = 0;
-                    // This loop uses <= where cases 3 and 4 use <, so its last call runs from end
-                    // to end+1.
-                    for (int i = AutomationStartPos; i <= AutomationEndPos; i++)
+                    for (int i = AutomationStartPos; i < AutomationEndPos; i++)
                     {
                         Trickinterpolate(i, -9.0f, i + 1, -9.0f, AutomationChannel);
 
@@ -268,7 +266,7 @@ namespace selbevex
                     //code for fast sin4
                     overrideMsg = "Trick: Half Sine 1/4 Low";
                     overrideMsgcount = 0;
-                    for (int i = AutomationStartPos; i <= AutomationEndPos; i++)
+                    for (int i = AutomationStartPos; i < AutomationEndPos; i++)
                     {
                         Trickinterpolate(i, -10.0f, i + 1, -10.0f, AutomationChannel);
 
@@ -286,42 +284,42 @@ namespace selbevex
                     Trickinterpolate(AutomationStartPos, -12.0f, AutomationEndPos, -12.0f, AutomationChannel);
                     break;
                 case 13:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[13];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -13.0f, AutomationEndPos, -13.0f, AutomationChannel);
                     break;
                 case 14:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[14];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -14.0f, AutomationEndPos, -14.0f, AutomationChannel);
                     break;
                 case 15:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[15];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -15.0f, AutomationEndPos, -15.0f, AutomationChannel);
                     break;
                 case 16:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[16];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -16.0f, AutomationEndPos, -16.0f, AutomationChannel);
                     break;
                 case 17:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[17];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -17.0f, AutomationEndPos, -17.0f, AutomationChannel);
                     break;
                 case 18:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[18];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -18.0f, AutomationEndPos, -18.0f, AutomationChannel);
                     break;
                 case 19:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[19];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -19.0f, AutomationEndPos, -19.0f, AutomationChannel);
                     break;
                 case 20:
-                    overrideMsg = "Trick: Half Trance Gate 2 ( --_--_------_ )";
+                    overrideMsg = "Trick: " + tricknames[20];
                     overrideMsgcount = 0;
                     Trickinterpolate(AutomationStartPos, -20.0f, AutomationEndPos, -20.0f, AutomationChannel);
                     break;
@@ -706,7 +704,7 @@ namespace selbevex
 
             //Language loading
             languagelistarray = languagelist.Split(new Char[] { Convert.ToChar(",") });
-            for (int i = 0; i < languagelistarray.GetUpperBound(0); i++)
+            for (int i = 0; i <= languagelistarray.GetUpperBound(0); i++)
             {
                 LoadLanguage(i);
             }

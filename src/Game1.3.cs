@@ -215,10 +215,6 @@ namespace selbevex
                                 {
                                     newsystemCurrentPos = newsystemCurrentPos % perfDistance + perfPosition;
                                 }
-                                if (perfMode)
-                                {
-                                    newsystemCurrentPos = newsystemCurrentPos % perfDistance + perfPosition;
-                                }
                                 currentlyplayingposition = Math.Abs(Convert.ToInt32(newsystemCurrentPos / MasterSong.Interval));
                                 if (currentlyplayingposition < 0)
                                 {
@@ -291,10 +287,10 @@ namespace selbevex
                             {
                                 string bpmKey = Convert.ToString(MasterSong.BPM) + ",";
                                 string firstPlayBpms = "68,69,70,71,72,74,75,76,77,78,79,80,81,82,83,85,86,87,89,90,91,94,95,97,99,100,101,102,103,106,107,109,110,112,113,115,116,118,119,121,124,126,127,129,133,138,140,141,142,143,145,150,151,152,158,160,";
-                                // Every list entry ends with a comma, and so does the key. Because
-                                // of that, a BPM of 8 cannot match inside "68,". The flag is
-                                // cleared at block 0, or when the BPM is not listed.
-                                if (newsystemCurrentPos == 0 || !firstPlayBpms.Contains(bpmKey))
+                                // Every list entry is matched between commas, so a BPM of 8
+                                // cannot match inside "68,". The flag is cleared at block 0, or
+                                // when the BPM is not listed.
+                                if (newsystemCurrentPos == 0 || !("," + firstPlayBpms).Contains("," + bpmKey))
                                 {
                                     ignoreFirstPlay = false;
                                 }

@@ -448,10 +448,10 @@ namespace selbevex
         // fill the automation copy buffer internally
         void fillautomationcopybuffer()
         {
+            switchAP();
             int SS = AutomationStartPos;
             if (SS > -1)
             {
-                switchAP();
                 int j = -1;
                 for (int i = SS; i < AutomationEndPos; i++)
                 {
@@ -611,13 +611,13 @@ namespace selbevex
             {
                 for (int X = 0; X <= 255; X++)
                 {
-                    // The inner loop writes the same [Y,X] cell four times, so after it finishes
-                    // only slot 3 of each block is kept.
+                    // Each block's four slots are kept at slot index X * 4 + Z, as
+                    // copypasteautomation reads them.
                     for (int Z = 0; Z <= 3; Z++)
                     {
-                        CPautomationData[Y, X, 0] = MasterSong.Block[X, Y].Automation[Z].start;
-                        CPautomationData[Y, X, 1] = MasterSong.Block[X, Y].Automation[Z].end;
-                        CPtrickData[Y, X] = MasterSong.Block[X, Y].trickData[Z];
+                        CPautomationData[Y, X * 4 + Z, 0] = MasterSong.Block[X, Y].Automation[Z].start;
+                        CPautomationData[Y, X * 4 + Z, 1] = MasterSong.Block[X, Y].Automation[Z].end;
+                        CPtrickData[Y, X * 4 + Z] = MasterSong.Block[X, Y].trickData[Z];
                     }
                 }
             }
@@ -1107,7 +1107,7 @@ namespace selbevex
         bool doubleclicked(string button)
         {
             bool IsDoubleClick = false;
-            // Two releases less than 550 ms apart count. The current time is then set to 0, so the
+            // Two releases less than 550 ms apart count. Both times are then set to 0, so the
             // same pair cannot fire again.
             int timingspan = 550;
 
@@ -1117,6 +1117,7 @@ namespace selbevex
                     if ((aclicktime - aclicktimeprev) < timingspan && aclicktimeprev > 0)
                     {
                         aclicktime = 0;
+                        aclicktimeprev = 0;
                         IsDoubleClick = true;
                     }
                     break;
@@ -1124,6 +1125,7 @@ namespace selbevex
                     if ((bclicktime - bclicktimeprev) < timingspan && bclicktimeprev > 0)
                     {
                         bclicktime = 0;
+                        bclicktimeprev = 0;
                         IsDoubleClick = true;
                     }
                     break;
@@ -1131,6 +1133,7 @@ namespace selbevex
                     if ((xclicktime - xclicktimeprev) < timingspan && xclicktimeprev > 0)
                     {
                         xclicktime = 0;
+                        xclicktimeprev = 0;
                         IsDoubleClick = true;
                     }
                     break;
@@ -1138,6 +1141,7 @@ namespace selbevex
                     if ((yclicktime - yclicktimeprev) < timingspan && yclicktimeprev > 0)
                     {
                         yclicktime = 0;
+                        yclicktimeprev = 0;
                         IsDoubleClick = true;
                     }
                     break;

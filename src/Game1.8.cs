@@ -503,7 +503,7 @@ namespace selbevex
         /// </summary>
         public void forgetfiles()
         {
-            for (int equalizer = 0; equalizer < fileList.Length-1; equalizer++)
+            for (int equalizer = 0; equalizer < fileList.Length; equalizer++)
             {
                 fileList[equalizer] = "";
                 fileList[equalizer] = null;
@@ -656,7 +656,7 @@ namespace selbevex
                     string thefullname=saveDeviceBuildPath("SelbeVex", MasterSong.Name + ".EZ5");
                     if (saveDevice.FileExists("SelbeVex", thefullname))
                     {
-                        ReallyOverwrite(thefullname);
+                        ReallyOverwrite(MasterSong.Name + ".EZ5");
                     }
                     else
                     {
@@ -795,12 +795,11 @@ namespace selbevex
                                 string thefndt = DoLoadGameDetailsAndBlurb(tempfname);
                                 if (!(thefndt==""))
                                 {
-                                    // Details are stored as "name±blurb". Index 1 is read
-                                    // directly, so a non-empty string without the separator makes
-                                    // Split return one element.
+                                    // Details are stored as "name±blurb"; without the separator
+                                    // the blurb is a placeholder, as in DoLoadFiles2.
                                     string[] thefndta = thefndt.Split(Convert.ToChar("±"));
                                     fileListPretty[x] = thefndta[0];
-                                    fileListPrettyBlurb[x] = thefndta[1];
+                                    fileListPrettyBlurb[x] = thefndta.Length > 1 ? thefndta[1] : "Uh oh! No Details!";
                                     MenuListIsValid = false;
                                 }
                             }

@@ -27,7 +27,6 @@ namespace selbevex
             // symbols within a letter stay joined and letters are split by one space. A space in
             // the text adds one more space, which marks a word gap. Characters with no case below
             // are dropped.
-            morse = "this is a test of the morse code generator   i hope stability is ok   i hope i get to tell robin that she is my everything and i love her via morse code coz thatd be awesomes     " + morse;
             string code = "";
             for (int i = 0; i < morse.Length; i++)
             {
@@ -857,11 +856,11 @@ namespace selbevex
         private void EnterBPMFromTextField(int dummy)
         {
             string phrase = textEntry;
-            // A BPM of 0 becomes 98. Empty text leaves the BPM unchanged.
+            // A BPM of 0 becomes 98. Empty or non-numeric text leaves the BPM unchanged.
             if (MasterSong.BPM == 0) { MasterSong.BPM = 98; }
             if (phrase + "-" != "-")
             {
-                MasterSong.BPM = System.Convert.ToInt32(phrase);
+                if (int.TryParse(phrase, out int newbpm)) { MasterSong.BPM = newbpm; }
             }
         }
         private void ChangeGamepad(int dummy)

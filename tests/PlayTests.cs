@@ -190,5 +190,52 @@ namespace selbevex.Tests
             Assert.Equal(65, Game1.MasterSong.BPM);
             GameHost.ToEditor();
         }
+
+        /// <summary>
+        /// Job 19: in performance mode play wraps inside the window the turntable set, here four
+        /// blocks from block 2, and each block of the window is played once, in order. At 157 BPM,
+        /// a tempo not on the first-play list, the first block is heard too.
+        /// </summary>
+        [Fact]
+        public void PerformanceModePlaysTheWindowInOrder()
+        {
+            GameHost.ToEditor();
+            Cue before = Playing(0);
+            try
+            {
+                GameHost.Run(g =>
+                {
+                    GameHost.Call("clearSong");
+                    for (int b = 0; b < 8; b++) Place(b, 0, b, 1);
+                    Game1.MasterSong.BPM = 157;
+                    Game1.MasterSong.SetBPM();
+                    GameHost.Set("REQperfDistance", 4);
+                    GameHost.Set("REQperfPosition", 2);
+                    GameHost.Set("perfMode", true);
+                    GameHost.Call("PlaySong", 0);
+                });
+                List<string> heard = new List<string>();
+                GameHost.WaitFor(() =>
+                {
+                    Cue cue = Playing(0);
+                    if (cue != null && cue != before)
+                    {
+                        before = cue;
+                        heard.Add(cue.Name);
+                    }
+                    return heard.Count == 3;
+                }, 30);
+                Assert.Equal(new[] { "breaks_Starter_02-01", "breaks_Starter_03-01", "breaks_Starter_04-01" }, heard);
+            }
+            finally
+            {
+                GameHost.Set("perfMode", false);
+                GameHost.Set("REQperfDistance", 2);
+                GameHost.Set("REQperfPosition", 0);
+                GameHost.Set("perfDistance", 2);
+                GameHost.Set("perfPosition", 0);
+                GameHost.ToEditor();
+            }
+        }
     }
 }
