@@ -56,6 +56,7 @@ namespace selbevex
                         if (!playMode)
                         {
                             globalVU = 0;
+                            cvol = 0;
                         }
                         else
                         {
@@ -116,7 +117,7 @@ namespace selbevex
 
                     // These two loops read the ring from the pointer to the end and then from 0 to
                     // the pointer, so the trace runs from older to newer samples.
-                    for (int i = VUAPOINTER; i <= 23; i++)
+                    for (int i = VUAPOINTER + 1; i <= 23; i++)
                     {
 
                         totalXL = totalXL + 30;

@@ -107,8 +107,8 @@ namespace selbevex
                 // "+" in magenta over the white one.
                 int xVoff = (int)smallerText.MeasureString("+" + menutitle).X;
 
-                spriteBatch.DrawString(smallerText, "+" + menutitle, new Vector2(contextmenu_x + (880) - xVoff, contextmenu_y - 32), new Color(1.0f, 1.0f, 1.0f, Convert.ToByte(contextalpha * 10)));
-                spriteBatch.DrawString(smallerText, "+", new Vector2(contextmenu_x + (880) - xVoff, contextmenu_y - 32), new Color(1.0f, 0.0f, 1.0f, Convert.ToByte(contextalpha * 10)));
+                spriteBatch.DrawString(smallerText, "+" + menutitle, new Vector2(contextmenu_x + (880) - xVoff, contextmenu_y - 32), new Color(1.0f, 1.0f, 1.0f, Convert.ToByte(contextalpha * 10) / 255f));
+                spriteBatch.DrawString(smallerText, "+", new Vector2(contextmenu_x + (880) - xVoff, contextmenu_y - 32), new Color(1.0f, 0.0f, 1.0f, Convert.ToByte(contextalpha * 10) / 255f));
 
                 // vpos keeps the pop-up top, because the loop below moves contextmenu_y down past
                 // the body so menu rows start under it.
@@ -354,14 +354,14 @@ namespace selbevex
                             if (contextmenuText[a] != null && !contextmenuText[a].StartsWith("KB:", StringComparison.Ordinal))
                             {
                                 // If the main font cannot draw the text the row is drawn again
-                                // with TextEntryFont, still centred by the main font's measure.
+                                // with TextEntryFont, centred by that font's measure.
                                 try
                                 {
                                     spriteBatch.DrawString(textule, contextmenuText[a] + " ", new Vector2(Convert.ToInt16(((rightEdge / 2) - (textule.MeasureString(contextmenuText[a] + " ").X / 2))), contextmenu_y + ((newYoff) * 35) + 2), bnw);
                                 }
                                 catch
                                 {
-                                    spriteBatch.DrawString(TextEntryFont, contextmenuText[a] + " ", new Vector2(Convert.ToInt16(((rightEdge / 2) - (textule.MeasureString(contextmenuText[a] + " ").X / 2))), contextmenu_y + ((newYoff) * 35) + 2), bnw);
+                                    spriteBatch.DrawString(TextEntryFont, contextmenuText[a] + " ", new Vector2(Convert.ToInt16(((rightEdge / 2) - (TextEntryFont.MeasureString(contextmenuText[a] + " ").X / 2))), contextmenu_y + ((newYoff) * 35) + 2), bnw);
 
                                 }
                             }

@@ -532,7 +532,7 @@ namespace selbevex
                             }
 
 
-                            for (int drawVU = 0; drawVU <= VUAPOINTER - 1; drawVU++)
+                            for (int drawVU = 0; drawVU <= VUAPOINTER; drawVU++)
                             {
 
                                 counter = counter + 5;
@@ -567,13 +567,13 @@ namespace selbevex
                             postimeinsecs = newsystemTimer / 1000f;
                         }
 
-                        posmins = Convert.ToInt32((postimeinsecs / 60f) - 0.49999999999999);
-                        possecs = Convert.ToInt32((postimeinsecs % 60f));
+                        posmins = Convert.ToInt32((Math.Round(postimeinsecs) / 60f) - 0.49999999999999);
+                        possecs = Convert.ToInt32((Math.Round(postimeinsecs) % 60f));
 
                         timeinsecs = (MasterSong.SongLength + 1) * MasterSong.Interval / 1000f;
 
-                        songmins = Convert.ToInt32(timeinsecs / 60f - 0.499999999999999);
-                        songsecs = Convert.ToInt32(timeinsecs % 60f);
+                        songmins = Convert.ToInt32(Math.Round(timeinsecs) / 60f - 0.499999999999999);
+                        songsecs = Convert.ToInt32(Math.Round(timeinsecs) % 60f);
                     }
 
 
@@ -923,7 +923,7 @@ namespace selbevex
                                         }
                                         else
                                         {
-                                            spriteBatch.DrawString(smallerText, bpm, new Vector2((rightEdge - 267) - largeText.MeasureString(bpm).X / 2, mtpos.Y + 15), thecolor);
+                                            spriteBatch.DrawString(smallerText, bpm, new Vector2((rightEdge - 267) - smallerText.MeasureString(bpm).X / 2, mtpos.Y + 15), thecolor);
                                         }
                                         break;
                                     case 5:

@@ -1053,11 +1053,12 @@ namespace selbevex {
 			// PresentInterval.Two presents on every second vertical retrace; this is set here as a
 			// side effect of building the pixel texture.
 			graphicsDevice.PresentationParameters.PresentationInterval = PresentInterval.Two;		
-			// With no render target set, this clears the back buffer, not the new target.
+			// The new target is cleared to white, then the back buffer is set again.
+			graphicsDevice.SetRenderTarget(RenderTarget);
 			graphicsDevice.Clear(Color.White);
+			graphicsDevice.SetRenderTarget(null);
 		
-			// pixel points at a 2x2 render target that is never drawn into here, so its contents
-			// depend on whatever the target holds at creation.
+			// pixel points at the 2x2 white render target.
 			pixel = RenderTarget;
 	
 		}

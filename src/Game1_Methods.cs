@@ -483,6 +483,7 @@ namespace selbevex
                     sreader.ReadLine();
 
                     packActive[loop, wp] = true;
+                    mxPack[loop] = wp;
 
                     // Names are loaded for each pack as soon as it is read, with mi deciding
                     // whether loading messages are shown.
@@ -490,6 +491,7 @@ namespace selbevex
                 }
 
                 mxPack[loop] = wp;
+                sreader.Close();
 #endregion
             }
 
@@ -626,6 +628,7 @@ namespace selbevex
 
                     wordlist[langid, lanpos] = lanbuffer;
                 }
+                sreader.Close();
             }
         }
 
@@ -834,6 +837,7 @@ namespace selbevex
             FileStream fileStream = File.OpenRead(Content.RootDirectory + "/" + filename);
             byte[] buffer = new byte[fileStream.Length];
             fileStream.Read(buffer, 0, buffer.Length);
+            fileStream.Close();
             return buffer;
         }
         static SoundEffectInstance CreateBinaryInstance(string SendString)
@@ -843,15 +847,15 @@ namespace selbevex
             // Each character gets Gap bytes of tone followed by Gap bytes of silence, so a 10
             // character string needs 20 * Gap bytes plus 4.
             byte[] data = new byte[(Gap * 2 * BinaryThisString.Length) + 4];
-            int localTotalBufferSize = -1;
+            int localTotalBufferSize = -2;
             // Characters are read one at a time, and any character other than "0" is sent with the
             // Binary1 pattern.
             for (int loop = 0; loop < BinaryThisString.Length; loop++)
             {
                 for (int loop2 = 0; loop2 < Gap; loop2 += 2)
                 {
-                    // The write index starts at -1 and moves by 2 before each use, so it advances
-                    // one 16-bit sample at a time through the buffer.
+                    // The write index starts at -2 and moves by 2 before each use, so it advances
+                    // one 16-bit sample at a time through the buffer from byte 0.
                     localTotalBufferSize += 2;
                     if (BinaryThisString.Substring(loop, 1) == "0")
                     {

@@ -29,6 +29,19 @@ namespace selbevex.Tests
             Assert.Equal(pack[1], GameHost.Get<string[,]>("packnames")[1, 0]);
             Assert.Equal(loops, shown);
             GameHost.ToEditor();
+
+            // A folder list of two packs loads the loop names of both.
+            try
+            {
+                File.WriteAllLines("C/lead.txt", pack.Concat(pack).ToArray());
+                GameHost.Run(g => GameHost.Call("LoadAllNames", false));
+                Assert.Equal(loops[0], GameHost.Get<string[,,]>("wavName")[0, 1, 1]);
+            }
+            finally
+            {
+                File.WriteAllLines("C/lead.txt", pack);
+                GameHost.Run(g => { GameHost.Call("LoadAllNames", false); GameHost.Get<bool[,]>("packActive")[1, 1] = false; });
+            }
         }
 
         /// <summary>
