@@ -114,8 +114,8 @@ namespace selbevex
             }
             set
             {
-                SongLength = getSongEnd();
                 _block = value;
+                SongLength = getSongEnd();
             }
         }
 
@@ -374,7 +374,7 @@ namespace selbevex
 
             fileStream.Close();
 
-            checkBPM();
+            loadingSong.checkBPM();
             loadingSong.CleanSong();
             loadingSong.getSongEnd();
 

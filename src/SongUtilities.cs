@@ -248,8 +248,8 @@ namespace selbevex {
             int length = x2 - x1;
 
             for (int y = 0; y < 10; y++) {
-                // This test uses the raw topY and botY, not y1 and y2, so it expects topY <= botY.
-                if (y < topY || y > botY) {
+                // y2 and y1 are the lower and higher rows, so topY and botY may come in either order.
+                if (y < y2 || y > y1) {
                     for (int x = 0; x < 299; x++) {
                         outputsong.Block[x, y] = BlockCopy(inputsong.Block[x, y]);
                     }
@@ -276,15 +276,15 @@ namespace selbevex {
                 }
             }
 
-            // An insert before the source pushes the source right by length columns. This keeps
-            // the delete aimed at the moved copy.
+            // An insert before the source pushes the source right by the length + 1 inserted
+            // columns. This keeps the delete aimed at the moved copy.
             if (pastePosition < x1) {
-                x1 += length;
-                x2 += length;
+                x1 += length + 1;
+                x2 += length + 1;
             }
 
             if (cut) {
-                outputsong = RippleDelete(outputsong, x1 + 1, x2 + 1, y1, y2);
+                outputsong = RippleDelete(outputsong, x1, x2, y1, y2);
             }
             return outputsong;
         }

@@ -37,6 +37,7 @@ namespace selbevex.Tests
             Assert.Equal("Tester", loaded.Author);
             Assert.Equal("notes", loaded.Blurb);
             Assert.Equal(120, loaded.BPM);
+            Assert.Equal(98f / 120f * 2446f, loaded.Interval, 1);
             Assert.Equal(5, loaded.SongLength);
             Assert.Equal(3, loaded.Block[0, 0].loopNumber);
             Assert.Equal(2, loaded.Block[0, 0].sliceNumber);
