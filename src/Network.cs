@@ -452,12 +452,12 @@ namespace selbevex
             this.fileDates = xc.Select(asshat => asshat.DateModified).ToArray();
             this.fileList = xc.Select(asshat => asshat.Filename).ToArray();
             string[] details = xc.Select(asshat => asshat.Details).ToArray();
-            for (int i=0;i<fcount-1;i++)
+            for (int i=0;i<fcount;i++)
             {
                 if (details[i] == "") { details[i] = "Sorry, No Details." + (char)177 + "..."; }
                 string[] deafness = details[i].Split(Convert.ToChar(177));
                 this.fileListPretty[i] = deafness[0];
-                this.fileListPrettyBlurb[i] = deafness[1];
+                this.fileListPrettyBlurb[i] = deafness.Length > 1 ? deafness[1] : "...";
             }
             this.mxfiles = fcount;
 
@@ -479,7 +479,7 @@ namespace selbevex
                 {
                     if(svRequestedFiles==true)
                     {
-
+                        svRequestedFiles = false;
                         DoLoadFiles();
                         packetWriter.Write(1);
 
@@ -668,7 +668,7 @@ namespace selbevex
                                             else
                                             {
                                                 string filename = Path.GetFileName(tmpSongData.Name.Replace('\\', '/'));
-                                                if (Network.Right(filename, 4) != ".EZ5") { filename += ".EZ5"; }
+                                                if (!filename.EndsWith(".EZ5")) { filename += ".EZ5"; }
                                                 Game1.saveDeviceBuildPath("SelbeVex", "ReceivedSongs");
                                                 Game1.saveDevice.CreateDirectory("SelbeVex", "ReceivedSongs");
                                                 filename = Game1.saveDeviceBuildPath("SelbeVex", "ReceivedSongs\\" + filename);
@@ -684,6 +684,8 @@ namespace selbevex
                                         break;
                                         }
 
+                                    case 4: { svRequestedPong = true; break; }
+                                    case 6: { motd = packetReader.ReadString(); break; }
                                     case 7: { svRequestedMOTD = true; break; }
                                     case 8: { svRequestedFiles = true; break; }
                                     case 9:
@@ -702,7 +704,7 @@ namespace selbevex
                                         }
                                 }
                             }
-                            catch { }
+                            catch { whatisthis = 99; }
                         }
                     }
                     }

@@ -150,6 +150,8 @@ namespace selbevex.Tests
         {
             SongData song = Song("Shared Tune");
             Game1.saveDevice.Save("SelbeVex", "SharedSongs\\SharedTune.EZ5", song.SaveSong, song.SongDetails());
+            // Details without the name/blurb separator.
+            Game1.saveDevice.Save("SelbeVex", "SharedSongs\\Plain.EZ5", song.SaveSong, "Plain");
             DeleteReceived("Shared Tune");
             string id = Game1.ec_userid, code = Game1.ec_authcode;
             // A copy that never entered selbevex central codes.
@@ -172,6 +174,11 @@ namespace selbevex.Tests
                 int i = Array.IndexOf(Game1.RemotefileList, "SharedSongs\\SharedTune.EZ5", 0, Game1.remotemxfiles);
                 Assert.True(i >= 0);
                 Assert.Equal("(Tester) Shared Tune", Game1.RemotefileListPretty[i]);
+                Assert.Contains("SharedSongs\\Plain.EZ5", Game1.RemotefileList);
+                // The list is sent once for one request.
+                Game1.remotemxfiles = -1;
+                System.Threading.Thread.Sleep(300);
+                Assert.Equal(-1, Game1.remotemxfiles);
 
                 client.ClientWantssong(Game1.RemotefileList[i]);
                 AssertSameSong(song, WaitForReceived("Shared Tune"));
@@ -184,6 +191,7 @@ namespace selbevex.Tests
                 Game1.ec_userid = id;
                 Game1.ec_authcode = code;
                 Game1.saveDevice.Delete("SelbeVex", "SharedSongs\\SharedTune.EZ5");
+                Game1.saveDevice.Delete("SelbeVex", "SharedSongs\\Plain.EZ5");
             }
         }
 
@@ -306,7 +314,7 @@ namespace selbevex.Tests
         }
 
         [Fact]
-        public void ServerSendsPingAndMotdRequestsAndAnswersMotdWithPacketSix()
+        public void ServerSendsPingAndMotdRequestsAndAnswersPingAndMotd()
         {
             Network server = new Network();
             NetworkSession probe = null;
@@ -323,7 +331,7 @@ namespace selbevex.Tests
                 Send(probe, w);
 
                 string motd = null;
-                bool ping = false, motdRequest = false;
+                bool ping = false, pong = false, motdRequest = false;
                 PacketReader r = new PacketReader();
                 GameHost.WaitFor(() =>
                 {
@@ -333,11 +341,12 @@ namespace selbevex.Tests
                         for (int id = r.ReadInt32(); id != 99; id = r.ReadInt32())
                         {
                             if (id == 4) ping = true;
+                            if (id == 5) pong = true;
                             if (id == 7) motdRequest = true;
                             if (id == 6) motd = r.ReadString();
                         }
                     }
-                    return motd != null && ping && motdRequest;
+                    return motd != null && ping && pong && motdRequest;
                 }, 20);
                 Assert.Equal(typeof(Network).GetField("motd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server), motd);
             }
@@ -358,7 +367,7 @@ namespace selbevex.Tests
         }
 
         [Fact]
-        public void ClientParsesPacketsPastAnUnhandledReplyAndDropsAnEndedSession()
+        public void ClientReadsTheMotdReplyAndTheListAfterItAndDropsAnEndedSession()
         {
             SongData nested = Song("..\\Escape");
             DeleteReceived("Escape");
@@ -371,12 +380,10 @@ namespace selbevex.Tests
                 client.JoinSession("XL", 0, client.getSpecificSessions("XL", 1));
                 GameHost.WaitFor(() => { probe.Update(); return probe.RemoteGamers.Count == 1; }, 10);
 
-                // The MOTD reply has no case on the client: the rest of the packet must be skipped.
+                // The MOTD reply's text is read, so the list after it in the packet is parsed.
                 PacketWriter w = new PacketWriter();
                 w.Write(6);
                 w.Write("Message of the day");
-                w.Write(99);
-                Send(probe, w);
                 w.Write(1);
                 w.Write(2);
                 w.Write("SharedSongs\\A.EZ5");
