@@ -53,18 +53,12 @@ public class CrashDebugGame : Game
 		{
 			this.Exit();
 		}
-		GamePadState gamePad = GamePad.GetState(PlayerIndex.Two);
-		GamePadButtons buttons = gamePad.Buttons;
-
-		if (buttons.Back == ButtonState.Pressed)
+		if (GamePad.GetState(PlayerIndex.Two).Buttons.Back == ButtonState.Pressed)
 		{
 			this.Exit();
 		}
 
-		GamePadState gamePad1 = GamePad.GetState(PlayerIndex.Three);
-		GamePadButtons buttons1 = gamePad1.Buttons;
-
-		if (buttons1.Back == ButtonState.Pressed)
+		if (GamePad.GetState(PlayerIndex.Three).Buttons.Back == ButtonState.Pressed)
 		{
 			this.Exit();
 		}
