@@ -19,7 +19,7 @@ public class CrashDebugGame : Game
 	SpriteBatch spriteBatch;
 	SpriteFont font;
 	Texture2D bg;
-	int ctr, ce;
+	int ctr, page;
     public CrashDebugGame(Exception exception)
 	{
 		this.exception = exception;
@@ -76,10 +76,10 @@ public class CrashDebugGame : Game
 		{
 			ctr = 0;
 
-			ce++;
-			if (ce > 4)
+			page++;
+			if (page > 4)
 			{
-				ce = 0;
+				page = 0;
 			}
 		}
 		// The page fades in over the first 100 counts and fades out over the last 100.
@@ -92,12 +92,12 @@ public class CrashDebugGame : Game
 		spriteBatch.Draw(bg, new Vector2(0f, 0f), Color.White);
 		spriteBatch.DrawString(font, "selbevex+ has crashed", coords + new Vector2(20, 100f), Color.White);
 		spriteBatch.DrawString(font, "We are REALLY sorry for the trouble. However, weve saved what you were working\r\n on as 'crash.EZ5' and it should auto load when you restart selbevex.\r\n\r\nPress Back to quit to dash.", coords + new Vector2(40, 150f), Color.White);
-		spriteBatch.DrawString(font, "Showing: " + ce, coords + new Vector2(100f, 250), Color.White * fc);
+		spriteBatch.DrawString(font, "Showing: " + page, coords + new Vector2(100f, 250), Color.White * fc);
 		// With no inner exception, pages 3 and 4 throw. The empty catch just skips that text for
 		// the frame.
 		try
 		{
-			switch (ce)
+			switch (page)
 			{
 				case 0: spriteBatch.DrawString(font, "Exception: " + exception.Message, coords + new Vector2(100f, 280), Color.White * fc); break;
 				case 1: spriteBatch.DrawString(font, "Stack Trace:\n" + exception.StackTrace, coords + new Vector2(100f, 280), Color.White * fc); break;
