@@ -70,7 +70,7 @@ public class CrashDebugGame : Game
 	// We then override Draw() to use our font
 	protected override void Draw(GameTime gameTime)
 	{
-		float fc = 1;
+		float fade = 1;
 		ctr += 5;
 		if (ctr > 1000)
 		{
@@ -83,8 +83,8 @@ public class CrashDebugGame : Game
 			}
 		}
 		// The page fades in over the first 100 counts and fades out over the last 100.
-		if (ctr < 100) { fc = ((float)(ctr) / 100); }
-		if (ctr > 900) { fc = (1000 - ctr) / 100f; }
+		if (ctr < 100) { fade = ((float)(ctr) / 100); }
+		if (ctr > 900) { fade = (1000 - ctr) / 100f; }
 
 		Vector2 coords = new Vector2(240f, 50f);
 		GraphicsDevice.Clear(Color.Black);
@@ -92,18 +92,18 @@ public class CrashDebugGame : Game
 		spriteBatch.Draw(bg, new Vector2(0f, 0f), Color.White);
 		spriteBatch.DrawString(font, "selbevex+ has crashed", coords + new Vector2(20, 100f), Color.White);
 		spriteBatch.DrawString(font, "We are REALLY sorry for the trouble. However, weve saved what you were working\r\n on as 'crash.EZ5' and it should auto load when you restart selbevex.\r\n\r\nPress Back to quit to dash.", coords + new Vector2(40, 150f), Color.White);
-		spriteBatch.DrawString(font, "Showing: " + page, coords + new Vector2(100f, 250), Color.White * fc);
+		spriteBatch.DrawString(font, "Showing: " + page, coords + new Vector2(100f, 250), Color.White * fade);
 		// With no inner exception, pages 3 and 4 throw. The empty catch just skips that text for
 		// the frame.
 		try
 		{
 			switch (page)
 			{
-				case 0: spriteBatch.DrawString(font, "Exception: " + exception.Message, coords + new Vector2(100f, 280), Color.White * fc); break;
-				case 1: spriteBatch.DrawString(font, "Stack Trace:\n" + exception.StackTrace, coords + new Vector2(100f, 280), Color.White * fc); break;
-				case 2: spriteBatch.DrawString(font, "Inner Exception:\n" + exception.GetType().FullName, coords + new Vector2(100f, 280), Color.White * fc); break;
-				case 3: spriteBatch.DrawString(font, "Inner Exception:\n" + exception.InnerException.Message, coords + new Vector2(100f, 280), Color.White * fc); break;
-				case 4: spriteBatch.DrawString(font, "Inner Exception Trace:\n" + exception.InnerException.StackTrace, coords + new Vector2(100f, 280), Color.White * fc); break;
+				case 0: spriteBatch.DrawString(font, "Exception: " + exception.Message, coords + new Vector2(100f, 280), Color.White * fade); break;
+				case 1: spriteBatch.DrawString(font, "Stack Trace:\n" + exception.StackTrace, coords + new Vector2(100f, 280), Color.White * fade); break;
+				case 2: spriteBatch.DrawString(font, "Inner Exception:\n" + exception.GetType().FullName, coords + new Vector2(100f, 280), Color.White * fade); break;
+				case 3: spriteBatch.DrawString(font, "Inner Exception:\n" + exception.InnerException.Message, coords + new Vector2(100f, 280), Color.White * fade); break;
+				case 4: spriteBatch.DrawString(font, "Inner Exception Trace:\n" + exception.InnerException.StackTrace, coords + new Vector2(100f, 280), Color.White * fade); break;
 			}
 		} catch { }
 		spriteBatch.End();
