@@ -221,7 +221,7 @@ namespace selbevex
 
 
             
-            float barlength = (float)98 / (float)thisBPM;
+            float barlength = 98 / thisBPM;
             
             float interval = barlength * 2446f;
             
@@ -235,7 +235,7 @@ namespace selbevex
         {
             float barlength = (float)98 / (float)thisBPM;
 
-            double tone = (double)calculateSemiTone(thisBPM);
+            double tone = calculateSemiTone(thisBPM);
 
             float ret = Convert.ToSingle(tone);
 
@@ -516,19 +516,19 @@ namespace selbevex
 				tmpTLY = 1.0f;
 			if(tmpASV==-1)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1))))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1))))/2f;
             }
 			if(tmpASV==-2)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1+32))))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1+32))))/2f;
             }
 			if(tmpASV==-3)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1))))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1))))/2f;
             }
 			if(tmpASV==-4)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1+16))))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1+16))))/2f;
             }
 
 			if(tmpASV==-5) {
@@ -545,16 +545,16 @@ namespace selbevex
 			}
 
 			if(tmpASV==-7) {
-				tmpTLY =  0.5f + Convert.ToSingle((float)(0.5f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1))))/2f);
+				tmpTLY =  0.5f + (float)(0.5f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1))))/2f;
             }
 			if(tmpASV==-8){
-				tmpTLY =  0.5f + Convert.ToSingle((float)(0.5f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1+32))))/2f);
+				tmpTLY =  0.5f + (float)(0.5f*(1f+1f*Math.Cos(0.09817477042468103 * (k-1+32))))/2f;
             }
 			if(tmpASV==-9){
-				tmpTLY =  0.5f + Convert.ToSingle((float)(0.5f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1))))/2f);
+				tmpTLY =  0.5f + (float)(0.5f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1))))/2f;
             }
 			if(tmpASV==-10){
-				tmpTLY =  0.5f + Convert.ToSingle((float)(0.5f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1+16))))/2f);
+				tmpTLY =  0.5f + (float)(0.5f*(1f+1f*Math.Cos(0.19634954084936207 * (k-1+16))))/2f;
             }
 
 			if(tmpASV==-11) {
@@ -574,19 +574,19 @@ namespace selbevex
 
 			if(tmpASV==-13)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.39269908169872414 * k)))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.39269908169872414 * k)))/2f;
             }
 			if(tmpASV==-14)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.39269908169872414 * (k+8))))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.39269908169872414 * (k+8))))/2f;
             }
 			if(tmpASV==-15)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.7853981633974483 *k)))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.7853981633974483 *k)))/2f;
             }
 			if(tmpASV==-16)
             {
-				tmpTLY =  Convert.ToSingle((float)(1f*(1f+1f*Math.Cos(0.7853981633974483 * (k+4))))/2f);
+				tmpTLY =  (float)(1f*(1f+1f*Math.Cos(0.7853981633974483 * (k+4))))/2f;
             }
 
 			if(tmpASV==-17) {
@@ -637,7 +637,7 @@ namespace selbevex
 				float startRatio = InputSong.Block[j, i].Automation[n2].start;
 				float endRatio = InputSong.Block[j, i].Automation[n2].end;
 				float totalChange = endRatio - startRatio;
-				float EachStep = ((float)(totalChange) / ((float)(32)));
+				float EachStep = totalChange / 32;
 
                 int k;
 				for (k = 0; k < 32; k++)
@@ -691,11 +691,11 @@ namespace selbevex
 
 
 
-            int time = (int)((SongLength + 1) * (int)(getInterval(BPM)) / 1000);
-            int m = Convert.ToInt32((((float)time / ((float)(60))) - 0.49999999999999));
+            int time = (SongLength + 1) * (int)(getInterval(BPM)) / 1000;
+            int m = Convert.ToInt32((((float)time / 60) - 0.49999999999999));
             int s = 0;
 
-            s = Convert.ToInt32(time % 60);
+            s = time % 60;
             string se = "";
             if (s < 10)
             {

@@ -24,7 +24,7 @@ namespace selbevex {
             CleanBlock.loopNumber = 1;
             CleanBlock.sliceNumber = -1;
             SongData.AutomationDataClass[] ad = new SongData.AutomationDataClass[4];
-            CleanBlock.Automation = (SongData.AutomationDataClass[])ad;
+            CleanBlock.Automation = ad;
             for (int j = 0; j <= 3; j++) {
                 CleanBlock.Automation[j] = new SongData.AutomationDataClass();
                 CleanBlock.Automation[j].start = 0.76f;
@@ -490,7 +490,7 @@ namespace selbevex {
 			// Subtracting just under half before rounding makes this a floor, so 119 s becomes 1
 			// minute, not 2.
 			int mins = Convert.ToInt32(secs / 60 - 0.499999999999999);
-			int secs2 = Convert.ToInt32(secs % 60);
+			int secs2 = secs % 60;
 			string secsString;
 			if (secs2 < 10) { secsString = "0" + Convert.ToString(secs2); } else { secsString = Convert.ToString(secs2); }
 			returnstring = "[" + Convert.ToString(mins) + ":" + secsString + "] " + loadedSong.BPM + " BPM " + blurb;
