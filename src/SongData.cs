@@ -202,9 +202,8 @@ namespace selbevex
             double PitchTone = (logTone / 0.05776226893067361);
             double percTone = PitchTone * 100;
             double floored = Math.Round(percTone);
-            double flooredd = floored / 100;
 
-            return flooredd;            
+            return floored / 100;
         }
 
         public float getInterval(float thisBPM)
@@ -233,14 +232,7 @@ namespace selbevex
 
         private float getFreq(float thisBPM)
         {
-            float barlength = (float)98 / (float)thisBPM;
-
-            double tone = calculateSemiTone(thisBPM);
-
-            float ret = Convert.ToSingle(tone);
-
-            return ret;
-
+            return Convert.ToSingle(calculateSemiTone(thisBPM));
         }
 
         public void InitValues()
@@ -322,10 +314,8 @@ namespace selbevex
 
             System.IO.StreamReader fileReader = new System.IO.StreamReader(fileStream);
 
-            string n = fileReader.ReadLine();
-            string auth = fileReader.ReadLine();
-            loadingSong.Name = n;
-            loadingSong.Author = auth;
+            loadingSong.Name = fileReader.ReadLine();
+            loadingSong.Author = fileReader.ReadLine();
 
             int l = System.Convert.ToInt32(fileReader.ReadLine());
             loadingSong.SongLength = l;
@@ -333,12 +323,9 @@ namespace selbevex
             {
                 for (int i = 0; i <= l; i++)
                 {
-                    int LN1 = System.Convert.ToInt32(fileReader.ReadLine());
-                    int SN2 = System.Convert.ToInt32(fileReader.ReadLine());
-                    int PN3 = System.Convert.ToInt32(fileReader.ReadLine());
-                    loadingSong.Block[i, C].loopNumber = LN1;
-                    loadingSong.Block[i, C].sliceNumber = SN2;
-                    loadingSong.Block[i, C].packNumber = PN3;
+                    loadingSong.Block[i, C].loopNumber = System.Convert.ToInt32(fileReader.ReadLine());
+                    loadingSong.Block[i, C].sliceNumber = System.Convert.ToInt32(fileReader.ReadLine());
+                    loadingSong.Block[i, C].packNumber = System.Convert.ToInt32(fileReader.ReadLine());
                 }
             }
             for (int trk = 0; trk <= 9; trk++)
@@ -361,8 +348,7 @@ namespace selbevex
                 }
             }
 
-            float Bpm = System.Convert.ToSingle(fileReader.ReadLine());
-            loadingSong.BPM = (int)(Bpm);
+            loadingSong.BPM = (int)System.Convert.ToSingle(fileReader.ReadLine());
             string bb = fileReader.ReadLine();
             if (bb == "")
             {

@@ -23,8 +23,7 @@ namespace selbevex {
             CleanBlock.packNumber = -1;
             CleanBlock.loopNumber = 1;
             CleanBlock.sliceNumber = -1;
-            SongData.AutomationDataClass[] ad = new SongData.AutomationDataClass[4];
-            CleanBlock.Automation = ad;
+            CleanBlock.Automation = new SongData.AutomationDataClass[4];
             for (int j = 0; j <= 3; j++) {
                 CleanBlock.Automation[j] = new SongData.AutomationDataClass();
                 CleanBlock.Automation[j].start = 0.76f;
@@ -41,16 +40,11 @@ namespace selbevex {
         public SongData CopySong(SongData InputSong) {
             SongData copySong = new selbevex.SongData();
             copySong.InitValues();
-            int BPML = InputSong.BPM;
-            int SL = InputSong.SongLength;
-            string Blurb = InputSong.Blurb;
-            string Author = InputSong.Author;
-            string Name = InputSong.Name;
-            copySong.BPM = BPML;
-            copySong.SongLength = SL;
-            copySong.Blurb = Blurb;
-            copySong.Author = Author;
-            copySong.Name = Name;
+            copySong.BPM = InputSong.BPM;
+            copySong.SongLength = InputSong.SongLength;
+            copySong.Blurb = InputSong.Blurb;
+            copySong.Author = InputSong.Author;
+            copySong.Name = InputSong.Name;
 
             // Columns 0 to 298 and rows 0 to 9 are copied; column 299, if it exists, keeps
             // whatever InitValues left there.
@@ -76,13 +70,9 @@ namespace selbevex {
         public SongData.BlockData BlockCopy(SongData.BlockData InputBlock) {
             if (InputBlock != null) {
                 SongData.BlockData MyBlock = new SongData.BlockData();
-                int PC = InputBlock.packNumber;
-                int LN = InputBlock.loopNumber;
-                int SN = InputBlock.sliceNumber;
-
-                MyBlock.packNumber = PC;
-                MyBlock.loopNumber = LN;
-                MyBlock.sliceNumber = SN;
+                MyBlock.packNumber = InputBlock.packNumber;
+                MyBlock.loopNumber = InputBlock.loopNumber;
+                MyBlock.sliceNumber = InputBlock.sliceNumber;
 
                 SongData.AutomationDataClass[] ad = new SongData.AutomationDataClass[4];
                 float[] td = new float[4];
@@ -158,8 +148,7 @@ namespace selbevex {
                     outputsong.Block[bufferPointer, j] = BlockCopy(inputsong.Block[i, j]);
                 }
             }
-            int length = x2 - x1;
-            outputsong.SongLength = length;
+            outputsong.SongLength = x2 - x1;
             outputsong.TopY = y1;
             outputsong.BotY = y2;
 
@@ -169,13 +158,11 @@ namespace selbevex {
 
 
         public SongData RippleCopyPaste(SongData inputsong, int CopyStart, int CopyEnd, int topY, int botY, int pastePosition) {
-            SongData outputsong = RippleCutPaste(inputsong, CopyStart, CopyEnd, topY, botY, pastePosition, false);
-            return outputsong;
+            return RippleCutPaste(inputsong, CopyStart, CopyEnd, topY, botY, pastePosition, false);
         }
 
         public SongData RippleCutPaste(SongData inputsong, int CopyStart, int CopyEnd, int topY, int botY, int pastePosition) {
-            SongData outputsong = RippleCutPaste(inputsong, CopyStart, CopyEnd, topY, botY, pastePosition, true);
-            return outputsong;
+            return RippleCutPaste(inputsong, CopyStart, CopyEnd, topY, botY, pastePosition, true);
         }
 
         /// <summary>
