@@ -196,14 +196,14 @@ namespace selbevex
         {
             float normBPM = 98;
 
-            double semiTone = t2 / normBPM;
+            double ratio = t2 / normBPM;
 
-            double logTone = Math.Log(semiTone);
+            double logTone = Math.Log(ratio);
             double PitchTone = (logTone / 0.05776226893067361);
             double percTone = PitchTone * 100;
-            double floored = Math.Round(percTone);
+            double rounded = Math.Round(percTone);
 
-            return floored / 100;
+            return rounded / 100;
         }
 
         public float getInterval(float thisBPM)
@@ -601,17 +601,17 @@ namespace selbevex
 
 			int VertexPositionIndex = 0;
 
-			Color whitenessRed = linecol;
-			whitenessRed = new Color((int)(linecol.R)/2,  (int)(linecol.G)/2,(int)(linecol.B)/2,(int)(linecol.A)/2);
-			Color whitenessBlue = linecol;
+			Color dimmedColor = linecol;
+			dimmedColor = new Color((int)(linecol.R)/2,  (int)(linecol.G)/2,(int)(linecol.B)/2,(int)(linecol.A)/2);
+			Color vertexColor = linecol;
 			if(j>0)
             {
 				if(InputSong.Block[j-1,i].loopNumber>-1 && InputSong.Block[j-1,i].packNumber>-1)
                 {
-					whitenessBlue = linecol;
+					vertexColor = linecol;
 				}else
                 {
-					whitenessBlue = whitenessRed;
+					vertexColor = dimmedColor;
 				}
 			}
             for (int n2 = 0; n2 < 4; n2++)
@@ -644,13 +644,13 @@ namespace selbevex
                     startRatio = startRatio + (EachStep * 1.00f);
 
                         verts[VertexPositionIndex-1] = new VertexPositionColor(
-                            new Vector3( VertexPositionEasedIndex, screenPosY, 0f), whitenessBlue);
+                            new Vector3( VertexPositionEasedIndex, screenPosY, 0f), vertexColor);
 
                         verts[VertexPositionIndex+1] = new VertexPositionColor(
-                            new Vector3(VertexPositionEasedIndex, screenPosY, 0f), whitenessBlue);
+                            new Vector3(VertexPositionEasedIndex, screenPosY, 0f), vertexColor);
 
                         verts[VertexPositionIndex] = new VertexPositionColor(
-                            new Vector3(VertexPositionEasedIndex, screenPosY, 0f), whitenessBlue);
+                            new Vector3(VertexPositionEasedIndex, screenPosY, 0f), vertexColor);
 				}
 			}
             return verts;

@@ -199,20 +199,20 @@ namespace selbevex {
             outputsong = CopySong(inputsong);
 
             int bufferPointer = -1;
-            int botLimit = Math.Min(xpos + copybuffer.SongLength, 299);
-            int rowOffset = copybuffer.TopY;
-            if (rowOffset % 2 == 0) {
-                rowOffset += 1;
+            int lastColumn = Math.Min(xpos + copybuffer.SongLength, 299);
+            int targetRow = copybuffer.TopY;
+            if (targetRow % 2 == 0) {
+                targetRow += 1;
             } else {
-                rowOffset -= 1;
+                targetRow -= 1;
             }
 
-            for (int i = xpos; i <= botLimit; i++) {
+            for (int i = xpos; i <= lastColumn; i++) {
                 bufferPointer++;
                 for (int j = copybuffer.BotY; j <= copybuffer.TopY; j++) {
                     // Every source row lands in the same target row, so with a selection of
                     // several rows only the block from TopY survives in each column.
-                    outputsong.Block[i, rowOffset] = BlockCopy(copybuffer.Block[bufferPointer, j]);
+                    outputsong.Block[i, targetRow] = BlockCopy(copybuffer.Block[bufferPointer, j]);
                 }
             }
             return outputsong;
