@@ -219,7 +219,7 @@ namespace selbevex
         public void UnHookSessionEvents()
         {
             networkSession.GamerJoined -= GamerJoinedEventHandler;
-            networkSession.GamerLeft -= GameLeftEventHandler;
+            networkSession.GamerLeft -= GamerLeftEventHandler;
             networkSession.SessionEnded -= SessionEndedEventHandler;
             networkSession.GameEnded -= GameEndedHandler;
         }
@@ -232,7 +232,7 @@ namespace selbevex
             try
             {
                 networkSession.GamerJoined += GamerJoinedEventHandler;
-                networkSession.GamerLeft += GameLeftEventHandler;
+                networkSession.GamerLeft += GamerLeftEventHandler;
                 networkSession.SessionEnded += SessionEndedEventHandler;
                 networkSession.GameEnded += GameEndedHandler;
             }
@@ -271,7 +271,7 @@ namespace selbevex
         {
             debugOutput("Game ended");
         }
-        private void GameLeftEventHandler(object sender, GamerLeftEventArgs e)
+        private void GamerLeftEventHandler(object sender, GamerLeftEventArgs e)
         {
             if (e.Gamer.IsLocal == false)
             {
