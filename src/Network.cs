@@ -261,9 +261,9 @@ namespace selbevex
                 networkThread.Start();
                 debugOutput("setup");
             }
-            catch (Exception nobody)
+            catch (Exception ex)
             {
-                debugOutput("err7"); debugOutput(nobody.Message);
+                debugOutput("err7"); debugOutput(ex.Message);
             }
         }
 
@@ -447,17 +447,17 @@ namespace selbevex
         void DoLoadFiles()
         {
             SongUtilities lsg = new SongUtilities();
-            var xc = lsg.LoadFiles(Game1.saveDevice, "SharedSongs");
-            int fcount = xc.Count();
-            this.fileDates = xc.Select(asshat => asshat.DateModified).ToArray();
-            this.fileList = xc.Select(asshat => asshat.Filename).ToArray();
-            string[] details = xc.Select(asshat => asshat.Details).ToArray();
+            var files = lsg.LoadFiles(Game1.saveDevice, "SharedSongs");
+            int fcount = files.Count();
+            this.fileDates = files.Select(file => file.DateModified).ToArray();
+            this.fileList = files.Select(file => file.Filename).ToArray();
+            string[] details = files.Select(file => file.Details).ToArray();
             for (int i=0;i<fcount;i++)
             {
                 if (details[i] == "") { details[i] = "Sorry, No Details." + (char)177 + "..."; }
-                string[] deafness = details[i].Split(Convert.ToChar(177));
-                this.fileListPretty[i] = deafness[0];
-                this.fileListPrettyBlurb[i] = deafness.Length > 1 ? deafness[1] : "...";
+                string[] detailParts = details[i].Split(Convert.ToChar(177));
+                this.fileListPretty[i] = detailParts[0];
+                this.fileListPrettyBlurb[i] = detailParts.Length > 1 ? detailParts[1] : "...";
             }
             this.mxfiles = fcount;
 
@@ -485,12 +485,12 @@ namespace selbevex
 
 
                         SongUtilities lsg = new SongUtilities();
-                        var xc = lsg.LoadFiles(Game1.saveDevice, "SharedSongs");
-                        int fcount = xc.Count();
+                        var files = lsg.LoadFiles(Game1.saveDevice, "SharedSongs");
+                        int fcount = files.Count();
                         packetWriter.Write(fcount);
-                        this.fileDates = xc.Select(asshat => asshat.DateModified).ToArray();
-                        this.fileList = xc.Select(asshat => asshat.Filename).ToArray();
-                        string[] details = xc.Select(asshat => asshat.Details).ToArray();
+                        this.fileDates = files.Select(file => file.DateModified).ToArray();
+                        this.fileList = files.Select(file => file.Filename).ToArray();
+                        string[] details = files.Select(file => file.Details).ToArray();
                         for (int i=0;i<fcount;i++)
                         {
                             packetWriter.Write(fileList[i]);
@@ -572,17 +572,17 @@ namespace selbevex
                         {
 
                             SongUtilities su = new SongUtilities();
-                            string wibble = su.SongDetailsAndBlurb(svRequestedFileDeets);
-                            if (wibble + " " != " ")
+                            string detailsAndBlurb = su.SongDetailsAndBlurb(svRequestedFileDeets);
+                            if (detailsAndBlurb + " " != " ")
                             {
-                                string[] deafness = wibble.Split(Convert.ToChar(177));
-                                if (deafness.Length>1)
+                                string[] detailParts = detailsAndBlurb.Split(Convert.ToChar(177));
+                                if (detailParts.Length>1)
                                 {
                                     packetWriter.Write(10);
 
                                     packetWriter.Write(svRequestedFileDeets);
-                                    packetWriter.Write(deafness[0]);
-                                    packetWriter.Write(deafness[1]);
+                                    packetWriter.Write(detailParts[0]);
+                                    packetWriter.Write(detailParts[1]);
                                 }
                             }
                         }
@@ -637,11 +637,11 @@ namespace selbevex
                                             {
                                                 Game1.RemotefileList[cur] = packetReader.ReadString(); ;
                                                 string str = packetReader.ReadString();
-                                                string[] wibble = str.Split(Convert.ToChar(177));
-                                                Game1.RemotefileListPretty[cur] = wibble[0];
-                                                if (wibble.Length > 1)
+                                                string[] detailParts = str.Split(Convert.ToChar(177));
+                                                Game1.RemotefileListPretty[cur] = detailParts[0];
+                                                if (detailParts.Length > 1)
                                                 {
-                                                    Game1.RemotefileListPrettyBlurb[cur] = wibble[1];
+                                                    Game1.RemotefileListPrettyBlurb[cur] = detailParts[1];
                                                 }
                                                 else
                                                 {
