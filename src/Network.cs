@@ -178,7 +178,7 @@ namespace selbevex
             if (gametype == "SL") { netSessionType = NetworkSessionType.SystemLink; }
             AvailableNetworkSessionCollection availableSessions = null;
             NetworkSessionProperties networkSessionProperties = new NetworkSessionProperties();
-            networkSessionProperties[0] = serverType;
+            networkSessionProperties[(int)SessionProp.gametype] = serverType;
             try
             {
                 availableSessions = NetworkSession.Find(netSessionType,1, networkSessionProperties);
@@ -338,7 +338,7 @@ namespace selbevex
                 {
                     if (gametypecs == "XL") { networkSession = NetworkSession.Create(NetworkSessionType.PlayerMatch, 1, 2); }
                     networkSession.AllowJoinInProgress = true;
-                    networkSession.SessionProperties[0] = servertype;
+                    networkSession.SessionProperties[(int)SessionProp.gametype] = servertype;
                     ubdersession = false;
                     if (servertype == 2) { ubdersession = true; }
                     
@@ -659,7 +659,7 @@ namespace selbevex
                                             tmpSongData.InitValues();
                                             tmpSongData.ReceiveSong(packetReader);
                                             Game1.currentmode = 1;
-                                            if (networkSession.SessionProperties[0] == 3)
+                                            if (networkSession.SessionProperties[(int)SessionProp.gametype] == 3)
                                             {
                                                 DoServerStuffAtEnd = true;
                                                 Game1.MasterSong = tmpSongData;
