@@ -63,18 +63,18 @@ namespace selbevex
 		public static Texture2D tick;
 		public static Texture2D transmit;
 
-		public static void Initialize(ContentManager NPC)
+		public static void Initialize(ContentManager content)
 		{
 			//This method will be called before any messages are created,
 			//to make the texture objects' initialisation independent of Game1:
 
-            exclamation = NPC.Load<Texture2D>(@"Interface\Alert\Icons\alert_Alert");
-            cross = NPC.Load<Texture2D>(@"Interface\Alert\Icons\alert_cross");
-            disk = NPC.Load<Texture2D>(@"Interface\Alert\Icons\alert_disk");
-            pad = NPC.Load<Texture2D>(@"Interface\Alert\Icons\alert_pad");
-            poof = NPC.Load<Texture2D>(@"Interface\Alert\Icons\alert_poof");
-            tick = NPC.Load<Texture2D>(@"Interface\Alert\Icons\alert_tick");
-            transmit = NPC.Load<Texture2D>(@"Interface\Alert\Icons\alert_transmit");
+            exclamation = content.Load<Texture2D>(@"Interface\Alert\Icons\alert_Alert");
+            cross = content.Load<Texture2D>(@"Interface\Alert\Icons\alert_cross");
+            disk = content.Load<Texture2D>(@"Interface\Alert\Icons\alert_disk");
+            pad = content.Load<Texture2D>(@"Interface\Alert\Icons\alert_pad");
+            poof = content.Load<Texture2D>(@"Interface\Alert\Icons\alert_poof");
+            tick = content.Load<Texture2D>(@"Interface\Alert\Icons\alert_tick");
+            transmit = content.Load<Texture2D>(@"Interface\Alert\Icons\alert_transmit");
         }
 
 
@@ -93,22 +93,22 @@ namespace selbevex
 		public static SpriteFont SmallFont;
         public static SpriteFont LargeFont;
 
-		public static void Initialize(ContentManager NPC, SpriteFont InputLargeFont, SpriteFont InputSmallFont)
+		public static void Initialize(ContentManager content, SpriteFont InputLargeFont, SpriteFont InputSmallFont)
 		{
 			//This method will be called before any messages are created,
 			//to make the texture objects' initialisation independent of Game1:
 
             LargeFont = InputLargeFont;
             SmallFont = InputSmallFont;
-            AlertBGLeft = NPC.Load<Texture2D>(@"Interface\\Alert\left");
-            AlertBGRight = NPC.Load<Texture2D>(@"Interface\\Alert\right");
-            AlertBGCenter = NPC.Load<Texture2D>(@"Interface\\Alert\center");
+            AlertBGLeft = content.Load<Texture2D>(@"Interface\\Alert\left");
+            AlertBGRight = content.Load<Texture2D>(@"Interface\\Alert\right");
+            AlertBGCenter = content.Load<Texture2D>(@"Interface\\Alert\center");
 
-            AlertLEDON = NPC.Load<Texture2D>(@"Interface\\Alert\LED_ON");
-            AlertLEDOFF = NPC.Load<Texture2D>(@"Interface\\Alert\LED_OFF");
+            AlertLEDON = content.Load<Texture2D>(@"Interface\\Alert\LED_ON");
+            AlertLEDOFF = content.Load<Texture2D>(@"Interface\\Alert\LED_OFF");
 
-            Alert = NPC.Load<SoundEffect>(@"sfx\\alert");
-            AlertTypes.Initialize(NPC);
+            Alert = content.Load<SoundEffect>(@"sfx\\alert");
+            AlertTypes.Initialize(content);
         }
     }
 
