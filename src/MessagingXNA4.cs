@@ -364,8 +364,8 @@ namespace selbevex
 				thisLocation.Y = thisMessage.AlertCurrentY + 70;
 				if (thisMessage.message != "")
 				{
-					int height = (int)(SmallFont.MeasureString(thisMessage.message).X/2f);
-					spriteBatch.DrawString(SmallFont, thisMessage.message, thisLocation - new Vector2(height, 0), tempColour);
+					int messageHalfWidth = (int)(SmallFont.MeasureString(thisMessage.message).X/2f);
+					spriteBatch.DrawString(SmallFont, thisMessage.message, thisLocation - new Vector2(messageHalfWidth, 0), tempColour);
 				}
 			}
 
