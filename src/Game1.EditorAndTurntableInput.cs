@@ -21,7 +21,7 @@ namespace selbevex
             Buttons[1] = new GRButtons();
             Buttons[1].Text = "Close and go to Automation Mode";
             Buttons[1].Action = ResetToEditor;
-            Buttons[1].Argument = 2;
+            Buttons[1].Argument = Modeoption.automationControl;
             Buttons[2] = new GRButtons();
             Buttons[2].Text = "Close and go to Automation Mode (never show again)";
             Buttons[2].Action = VoidPopupWithResetToAutomation;

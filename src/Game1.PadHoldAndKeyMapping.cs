@@ -745,7 +745,7 @@ namespace selbevex
         {
             if (dummy != 1)
             {
-                GuideReplacement("Automation Controls", "", "", false, "automation_controls", Button("Close", ResetToEditor, 2));
+                GuideReplacement("Automation Controls", "", "", false, "automation_controls", Button("Close", ResetToEditor, Modeoption.automationControl));
             }
             else
             {

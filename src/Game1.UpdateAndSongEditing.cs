@@ -383,7 +383,7 @@ namespace selbevex
 
         void NewAutomationClearBuffer(int dummy)
         {
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
             NewAutomationCopyBuffer = null;
         }
 
@@ -399,7 +399,7 @@ namespace selbevex
             // switchAP must run first so that Start is not above End; otherwise the array size
             // would be negative.
             switchAP();
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
             int SS = AutomationStartPos;
             if (SS > -1)
             {
@@ -423,7 +423,7 @@ namespace selbevex
 
         void NewAutomationPasteBuffer(int dummy)
         {
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
             if (NewAutomationCopyBuffer != null)
             {
                 int j = -1;
