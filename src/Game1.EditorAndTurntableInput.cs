@@ -130,8 +130,8 @@ namespace selbevex
                 // goes to the even slot and the negated negative part goes to the odd slot. Both
                 // slots are zeroed first, so the slot on the other side of centre drops to 0.
                 if (djheropadstate.IsButtonDown(Buttons.A)) {
-                    this.xfadeOverRide[0] = (float)0;
-                    this.xfadeOverRide[1] = (float)0;
+                    this.xfadeOverRide[0] = 0;
+                    this.xfadeOverRide[1] = 0;
                     if (cfade > 0) {
                         this.xfadeOverRide[0] = cfade;
                     }
@@ -144,8 +144,8 @@ namespace selbevex
                     this.rotaryOverRide[1] = this.rotaryOverRide[0];
                 }
                 if (djheropadstate.IsButtonDown(Buttons.Y)) {
-                    this.xfadeOverRide[2] = (float)0;
-                    this.xfadeOverRide[3] = (float)0;
+                    this.xfadeOverRide[2] = 0;
+                    this.xfadeOverRide[3] = 0;
                     if (cfade > 0) {
                         this.xfadeOverRide[2] = cfade;
                     }
@@ -156,8 +156,8 @@ namespace selbevex
                     this.rotaryOverRide[3] = this.rotaryOverRide[2];
                 }
                 if (djheropadstate.IsButtonDown(Buttons.X)) {
-                    this.xfadeOverRide[4] = (float)0;
-                    this.xfadeOverRide[5] = (float)0;
+                    this.xfadeOverRide[4] = 0;
+                    this.xfadeOverRide[5] = 0;
                     if (cfade > 0) {
                         this.xfadeOverRide[4] = cfade;
                     }
@@ -168,8 +168,8 @@ namespace selbevex
                     this.rotaryOverRide[5] = this.rotaryOverRide[4];
                 }
                 if (djheropadstate.IsButtonDown(Buttons.B)) {
-                    this.xfadeOverRide[6] = (float)0;
-                    this.xfadeOverRide[7] = (float)0;
+                    this.xfadeOverRide[6] = 0;
+                    this.xfadeOverRide[7] = 0;
                     if (cfade > 0) {
                         this.xfadeOverRide[6] = cfade;
                     }

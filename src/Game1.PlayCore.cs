@@ -121,7 +121,7 @@ namespace selbevex
                 // the same units. Starting at block 4 with a 500 ms interval moves the base back
                 // 2000 ms, which is 20000 units.
                 newsystemBaseTimer = DateTime.UtcNow.Ticks / 1000L - startOffset * 10L;
-                float vertexStep = (float)MasterSong.Interval / 128f;
+                float vertexStep = MasterSong.Interval / 128f;
                 int vertexIndex = 0;
                 newsystemTimer = (DateTime.UtcNow.Ticks / 1000L - newsystemBaseTimer) / 10L;
 
@@ -426,7 +426,7 @@ namespace selbevex
             // seconds / 60 is already integer division. The offset then rounds back to the same
             // value, so 125 s gives 2 minutes and 59 s gives 0.
             int minutes = Convert.ToInt32(seconds / 60 - 0.499999999999999);
-            int remainder = Convert.ToInt32(seconds % 60);
+            int remainder = seconds % 60;
             string secondsText;
             if (remainder < 10)
             {
