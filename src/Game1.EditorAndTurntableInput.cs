@@ -97,8 +97,7 @@ namespace selbevex
                         // 120 BPM. The integer product is divided by a long, so the result is
                         // already truncated before Math.Round.
                         double bpmc = 60000 * tapBpmArrayPointer / (d - msecsFirst);
-                        double dcc = Math.Round(bpmc * 100) / 100;
-                        MasterSong.BPM = Convert.ToInt32(dcc);
+                        MasterSong.BPM = Convert.ToInt32(Math.Round(bpmc * 100) / 100);
                         // Tempos above 155 are halved, so tapping on every eighth note still
                         // yields a usable tempo. For example, 180 becomes 90.
                         if (MasterSong.BPM > 155) {
@@ -110,8 +109,7 @@ namespace selbevex
                     tapBpmPrev = d;
                 }
             } else if (playMode) {
-                GamePadThumbSticks curPocket = djheropadstate.ThumbSticks;
-                float cfade = curPocket.Right.Y;
+                float cfade = djheropadstate.ThumbSticks.Right.Y;
                 previousRotart = currentRotary;
                 currentRotary = djheropadstate.ThumbSticks.Right.X;
                 float rotaryDelta = currentRotary - previousRotart;
@@ -237,12 +235,10 @@ namespace selbevex
             // it is moving toward, and the offset stays within 0..(255 - scrolloffset).
             if (djheropadstate.IsButtonDown(Buttons.A)) {
                 Messaging.stopAlert();
-                GamePadThumbSticks currentPocket = djheropadstate.ThumbSticks;
-                if (currentPocket.Left.Y > 0) {
+                if (djheropadstate.ThumbSticks.Left.Y > 0) {
                     this.cursX = 7;
                 }
-                GamePadThumbSticks d = djheropadstate.ThumbSticks;
-                if (d.Left.Y < 0) {
+                if (djheropadstate.ThumbSticks.Left.Y < 0) {
                     this.cursX = 0;
                 }
                 this.offset = Convert.ToInt32(this.offset + (djheropadstate.ThumbSticks.Left.Y * 2000));
@@ -255,14 +251,12 @@ namespace selbevex
                 this.refreshSeq = true;
             }
             {
-                GamePadTriggers currentPocket = currentState.Triggers;
                 // The triggers are mutually exclusive: the left trigger scrolls back only while
                 // the right trigger is fully released, and the right trigger scrolls forward only
                 // while the left is released. The 0.2 threshold ignores a light touch, and each
                 // frame moves at most 2 columns.
-                if (currentPocket.Right == 0) {
-                    GamePadTriggers d = currentState.Triggers;
-                    if ((d.Left > 0.2) && ((this.cursX + this.offset) > 0)) {
+                if (currentState.Triggers.Right == 0) {
+                    if ((currentState.Triggers.Left > 0.2) && ((this.cursX + this.offset) > 0)) {
                         this.fastscroll = true;
                         Messaging.stopAlert();
                         this.cursX = 0;
@@ -273,10 +267,8 @@ namespace selbevex
                         this.refreshSeq = true;
                     }
                 }
-                GamePadTriggers t = currentState.Triggers;
-                if (t.Left == 0) {
-                    GamePadTriggers currentPocket2 = currentState.Triggers;
-                    if ((currentPocket2.Right > 0.2) && ((this.offset + this.cursX) < MasterSong.SongLength)) {
+                if (currentState.Triggers.Left == 0) {
+                    if ((currentState.Triggers.Right > 0.2) && ((this.offset + this.cursX) < MasterSong.SongLength)) {
                         this.fastscroll = true;
                         Messaging.stopAlert();
                         this.cursX = 7;

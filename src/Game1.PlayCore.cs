@@ -482,9 +482,7 @@ namespace selbevex
                 // slicenumber is 1 to 4 at this point, guarded above, and selects one character of
                 // the pattern. In mode 1 ("1212") slice 3 plays slice 1, and in mode 4 every slice
                 // plays slice 1.
-                string s2 = m2.Substring(slicenumber - 1, 1);
-
-                slicenumber = Convert.ToInt32(s2); // Set new slicenumber
+                slicenumber = Convert.ToInt32(m2.Substring(slicenumber - 1, 1)); // Set new slicenumber
 
                 // Play the sample
                 Cue c = null;

@@ -38,8 +38,7 @@ namespace selbevex
                         }
                         // Each ping gets a fresh thread, so no ping thread is ever joined or
                         // reused.
-                        Thread ppprr = new Thread(playPing);
-                        ppprr.Start();
+                        new Thread(playPing).Start();
                     }
                 }
             }
@@ -845,12 +844,7 @@ namespace selbevex
                     catch { }
                 }
 
-                int pat = aiapattern;
-                int slice = aiaslice;
-                int sampletype = aiasampletype;
-                int pack = aiapack;
-
-                currentlyPlayingAudition = PlaySound(sampletype, pack, pat, slice, MasterSong.Freq);
+                currentlyPlayingAudition = PlaySound(aiasampletype, aiapack, aiapattern, aiaslice, MasterSong.Freq);
                 if (currentlyPlayingAudition != null)
                 {
                     try
