@@ -195,7 +195,7 @@ namespace selbevex
 
             // Keys.A to Keys.Z have the values 65 to 90, so Key.ToString() gives the single
             // uppercase letter that the chat-pad table expects.
-            if ((KeyVal >= 65) && (KeyVal <= 90))
+            if ((KeyVal >= (int)Keys.A) && (KeyVal <= (int)Keys.Z))
             {
                 var keystr = Key.ToString();
                 keystr = HandleChatPadShifts(keystr,GreenHeld,OrangeHeld);
