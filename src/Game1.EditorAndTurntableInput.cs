@@ -29,12 +29,12 @@ namespace selbevex
             GuideReplacement("Automation Quick Help", "", "", false, "automation", Buttons);
         }
 
-        private void WelcomeToSelbevex(int dummy)
+        private void WelcomeToSelbevex(int forceShow)
         {
             // Passing 1 forces the popup even if it was already seen this session, and skips
             // loading the demo song.
-            if ((contextmenu_popup_have_seen_this_session[40] == false) || (dummy == 1)) {
-                if (dummy != 1) {
+            if ((contextmenu_popup_have_seen_this_session[40] == false) || (forceShow == 1)) {
+                if (forceShow != 1) {
                     DoLoadDemo("demo1");
                 }
                 contextmenu_popup_have_seen_this_session[40] = true;
@@ -59,11 +59,11 @@ namespace selbevex
             }
         }
 
-        private void WelcomeToDJHero(int dummy)
+        private void WelcomeToDJHero(int forceShow)
         {
             // This flag is set when the popup is shown, so it appears once unless it is forced
             // with 1.
-            if ((contextmenu_popup_dont_show[41] == false) || (dummy == 1)) {
+            if ((contextmenu_popup_dont_show[41] == false) || (forceShow == 1)) {
                 contextmenu_popup_dont_show[41] = true;
                 GRButtons[] Buttons = new GRButtons[5];
                 Buttons = new GRButtons[] {

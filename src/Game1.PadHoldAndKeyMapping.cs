@@ -693,11 +693,11 @@ namespace selbevex
             return G;
         }
 
-        private void DJHControls1(int dummy)
+        private void DJHControls1(int openedFrom)
         {
-            // Any dummy value except 1 closes back to WelcomeToDJHero(1). A value of 1 closes to
+            // Any value except 1 closes back to WelcomeToDJHero(1). A value of 1 closes to
             // ShowMenu(3).
-            if (dummy != 1)
+            if (openedFrom != 1)
             {
                 GuideReplacement("DJ Controller Automation Controls", "", "", false, "jheroauto", Button("Close", WelcomeToDJHero, 1));
             }
@@ -707,9 +707,9 @@ namespace selbevex
             }
         }
 
-        private void DJHControls2(int dummy)
+        private void DJHControls2(int openedFrom)
         {
-            if (dummy != 1)
+            if (openedFrom != 1)
             {
                 GuideReplacement("DJ Controller Performance Mode", "", "", false, "jheroperf", Button("Close", WelcomeToDJHero, 1));
             }
@@ -719,11 +719,11 @@ namespace selbevex
             }
         }
 
-        private void Controls1(int dummy)
+        private void Controls1(int openedFrom)
         {
-            // Any dummy value except 1 closes back to the editor. A value of 1 closes to the
+            // Any value except 1 closes back to the editor. A value of 1 closes to the
             // welcome screen.
-            if (dummy != 1)
+            if (openedFrom != 1)
             {
                 GuideReplacement("Editor Controls", "", "", false, "controls", Button("Close", ResetToEditor, 1));
             }
@@ -741,9 +741,9 @@ namespace selbevex
             WelcomeToSelbevex(0);
         }
 
-        private void Controls2(int dummy)
+        private void Controls2(int openedFrom)
         {
-            if (dummy != 1)
+            if (openedFrom != 1)
             {
                 GuideReplacement("Automation Controls", "", "", false, "automation_controls", Button("Close", ResetToEditor, Modeoption.automationControl));
             }
