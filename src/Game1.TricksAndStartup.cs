@@ -631,8 +631,8 @@ namespace selbevex
             // pointing down. Combined with the orthographic projection, this makes one world unit
             // equal to one pixel with the origin at the top left. For 1360x768 the centre is (680,
             // 384).
-            Vector3 screenScalingFactor = new Vector3(pp.BackBufferWidth / 2, pp.BackBufferHeight / 2, 0);
-            viewMatrix = Matrix.CreateLookAt(Vector3.Forward + screenScalingFactor, Vector3.Backward + screenScalingFactor, Vector3.Down);
+            Vector3 center = new Vector3(pp.BackBufferWidth / 2, pp.BackBufferHeight / 2, 0);
+            viewMatrix = Matrix.CreateLookAt(Vector3.Forward + center, Vector3.Backward + center, Vector3.Down);
             projectionMatrix = Matrix.CreateOrthographic(pp.BackBufferWidth, pp.BackBufferHeight, 0, 2);
 
             // Now good to go!
