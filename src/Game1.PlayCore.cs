@@ -454,35 +454,35 @@ namespace selbevex
                 }
 
                 // Slice values
-                string m2 = "1234";
+                string slicePattern = "1234";
                 if (wavMode[loopnumber, sampletype, packnumber] == 1)
                 {
-                    m2 = "1212";
+                    slicePattern = "1212";
                 }
                 if (wavMode[loopnumber, sampletype, packnumber] == 2)
                 {
-                    m2 = "1214";
+                    slicePattern = "1214";
                 }
                 if (wavMode[loopnumber, sampletype, packnumber] == 3)
                 {
-                    m2 = "1114";
+                    slicePattern = "1114";
                 }
                 if (wavMode[loopnumber, sampletype, packnumber] == 4)
                 {
-                    m2 = "1111";
+                    slicePattern = "1111";
                 }
                 if (wavMode[loopnumber, sampletype, packnumber] == 5)
                 {
-                    m2 = "1224";
+                    slicePattern = "1224";
                 }
                 if (wavMode[loopnumber, sampletype, packnumber] == 6)
                 {
-                    m2 = "1232";
+                    slicePattern = "1232";
                 }
                 // slicenumber is 1 to 4 at this point, guarded above, and selects one character of
                 // the pattern. In mode 1 ("1212") slice 3 plays slice 1, and in mode 4 every slice
                 // plays slice 1.
-                slicenumber = Convert.ToInt32(m2.Substring(slicenumber - 1, 1)); // Set new slicenumber
+                slicenumber = Convert.ToInt32(slicePattern.Substring(slicenumber - 1, 1)); // Set new slicenumber
 
                 // Play the sample
                 Cue c = null;
