@@ -890,13 +890,13 @@ namespace selbevex
                 float incr = diff / MaxPos;
                 float vout = AStartValue;
 
-                int zz = AEndPos;
+                int stopPos = AEndPos;
                 // The range is cut at AutomationEndPos, and the end slot is never written.
-                if (zz > AutomationEndPos)
+                if (stopPos > AutomationEndPos)
                 {
-                    zz = AutomationEndPos;
+                    stopPos = AutomationEndPos;
                 }
-                for (int i = AStartPos; i < zz; i++)
+                for (int i = AStartPos; i < stopPos; i++)
                 {
                     MasterSong.Block[AutomationBlockNum(i), AChannel].Automation[AutomationAutoNum(i)].start = vout;
                     MasterSong.Block[AutomationBlockNum(i), AChannel].Automation[AutomationAutoNum(i)].end = vout + incr;
