@@ -544,19 +544,19 @@ namespace selbevex
         /// </summary>
         private GamePadState InputGetState(int pad)
         {
-            GamePadState curPock;
+            GamePadState padState;
             if (pad == 1) {
-                curPock = GamePad.GetState(PlayerIndex.One);
+                padState = GamePad.GetState(PlayerIndex.One);
             } else if (pad == 2) {
-                curPock = GamePad.GetState(PlayerIndex.Two);
+                padState = GamePad.GetState(PlayerIndex.Two);
             } else if (pad == 3) {
-                curPock = GamePad.GetState(PlayerIndex.Three);
+                padState = GamePad.GetState(PlayerIndex.Three);
             } else if (pad == 4) {
-                curPock = GamePad.GetState(PlayerIndex.Four);
+                padState = GamePad.GetState(PlayerIndex.Four);
             } else {
-                curPock = GamePad.GetState(PlayerIndex.One);
+                padState = GamePad.GetState(PlayerIndex.One);
             }
-            return curPock;
+            return padState;
         }
 
         private void InputHandleEuphoria()
