@@ -81,14 +81,14 @@ namespace selbevex
             automationmode = false;
             if (!playMode) {
                 if (DJHjustPressed("Y")) {
-                    long d = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
+                    long msecsNow = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
                     // A gap of more than four seconds since the previous tap starts a new
                     // measurement, so stale taps never skew the average.
-                    if ((d - tapBpmPrev) > 4000) {
+                    if ((msecsNow - tapBpmPrev) > 4000) {
                         tapBpmArrayPointer = 0;
                     }
                     if (tapBpmArrayPointer == 0) {
-                        msecsFirst = d;
+                        msecsFirst = msecsNow;
                         tapBpmArrayPointer = 1;
                     } else {
                         // Tap tempo: tapBpmArrayPointer counts the intervals since the first tap,
@@ -96,7 +96,7 @@ namespace selbevex
                         // Example: 5 taps spanning 2000 ms give a pointer of 4 and 4*60000/2000 =
                         // 120 BPM. The integer product is divided by a long, so the result is
                         // already truncated before Math.Round.
-                        double bpmc = 60000 * tapBpmArrayPointer / (d - msecsFirst);
+                        double bpmc = 60000 * tapBpmArrayPointer / (msecsNow - msecsFirst);
                         MasterSong.BPM = Convert.ToInt32(Math.Round(bpmc * 100) / 100);
                         // Tempos above 155 are halved, so tapping on every eighth note still
                         // yields a usable tempo. For example, 180 becomes 90.
@@ -106,7 +106,7 @@ namespace selbevex
                         MasterSong.SetBPM();
                         tapBpmArrayPointer = tapBpmArrayPointer + 1;
                     }
-                    tapBpmPrev = d;
+                    tapBpmPrev = msecsNow;
                 }
             } else if (playMode) {
                 float cfade = djheropadstate.ThumbSticks.Right.Y;
