@@ -54,7 +54,7 @@ namespace selbevex
                 // adds one song length in ticks when Interval is in tenths of a millisecond.
                 // Example: Interval 1250 and SongLength 64 give 80,000,000 ticks, or 8 seconds, so
                 // the hold lasts about 11 seconds after sendTimer.
-                long tempTime = sendTimer + System.Convert.ToInt64(30 * 1000 * 1000) + ((long)MasterSong.Interval * MasterSong.SongLength * 1000);
+                long tempTime = sendTimer + 30 * 1000 * 1000 + ((long)MasterSong.Interval * MasterSong.SongLength * 1000);
                 if (System.DateTime.UtcNow.Ticks > tempTime)
                 {
                     UberServerHeld = false;
