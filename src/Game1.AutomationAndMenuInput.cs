@@ -422,7 +422,7 @@ namespace selbevex
             if (NMScurrentmenu == 10 && doubleclicked("X") == true)
             {
                 resetdblclick();
-                currentmode = 2;
+                currentmode = Modeoption.automationControl;
                 NewAutomationQuickCopyAndPasteBuffer(0);
 
                 NewAutomationClearBuffer(0);
@@ -957,7 +957,7 @@ namespace selbevex
                                 InputSharedEditor();
                                 break;
 
-                            case 2:
+                            case Modeoption.automationControl:
                                 InputAutomationEditor();
                                 InputSharedEditor();
                                 break;

@@ -163,8 +163,8 @@ namespace selbevex
 			{
                 VoidPopup(argnum);
             }
-            currentmode = 2;
-			previousmode = 2;
+            currentmode = Modeoption.automationControl;
+			previousmode = Modeoption.automationControl;
 			editreentry = false;
 			editreentrycounter = 0;
 			hasreleasedsinceentry = false;
@@ -201,7 +201,7 @@ namespace selbevex
             MenuPixelOffset = 300 - (currentMenuPos * 64.0f);
             MenuListIsValid = false;
             NMScurrentmenu = 1;
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
         }
 		private void CopyAndPasteAutoCopyBuffer(int dummy)
 		{
@@ -210,7 +210,7 @@ namespace selbevex
             MenuPixelOffset = 300 - (currentMenuPos * 64.0f);
             MenuListIsValid = false;
             NMScurrentmenu = 1;
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
         }
 		private void PasteAutoCopyBuffer(int dummy)
 		{
@@ -219,7 +219,7 @@ namespace selbevex
             MenuPixelOffset = 300 - (currentMenuPos * 64.0f);
             MenuListIsValid = false;
             NMScurrentmenu = 1;
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
         }
 		private void ResetAutomation(int dummy)
 		{
@@ -232,7 +232,7 @@ namespace selbevex
             MenuPixelOffset = 300 - (currentMenuPos * 64.0f);
             MenuListIsValid = false;
             NMScurrentmenu = 1;
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
         }
 		private void ResetAutomationToZero(int dummy)
 		{
@@ -242,7 +242,7 @@ namespace selbevex
             MenuPixelOffset = 300 - (currentMenuPos * 64.0f);
             MenuListIsValid = false;
             NMScurrentmenu = 1;
-            currentmode = 2;
+            currentmode = Modeoption.automationControl;
         }
 
 		#region Initialization

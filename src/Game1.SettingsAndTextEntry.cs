@@ -874,8 +874,8 @@ namespace selbevex
         private void GoToAutomationMode(int dummy)
         {
 
-            currentmode = 2;
-            previousmode = 2;
+            currentmode = Modeoption.automationControl;
+            previousmode = Modeoption.automationControl;
             editreentry = false;
             editreentrycounter = 0;
             hasreleasedsinceentry = false;
