@@ -384,11 +384,11 @@ namespace selbevex
                 // stands in for the end value.
                 if (AutomationEndPos > 0)
                 {
-                    AutomationEndValue = (float)MasterSong.Block[(cursX + offset), AutomationChannel].Automation[AutomationCursX].end;
+                    AutomationEndValue = MasterSong.Block[(cursX + offset), AutomationChannel].Automation[AutomationCursX].end;
                 }
                 else
                 {
-                    AutomationEndValue = (float)MasterSong.Block[(cursX + offset), AutomationChannel].Automation[AutomationCursX].start;
+                    AutomationEndValue = MasterSong.Block[(cursX + offset), AutomationChannel].Automation[AutomationCursX].start;
                 }
             }
 

@@ -470,13 +470,13 @@ namespace selbevex
 
         void SetAutoLineColor(int clr)
         {
-            currentautoline = System.Convert.ToInt32(clr);
+            currentautoline = clr;
             playMode = false;
         }
 
         void SetGap(int clr)
         {
-            Gap = System.Convert.ToInt32(clr);
+            Gap = clr;
             playMode = false;
             EZSetAlert("Gap Changed", "Now at " + clr.ToString(), AlertTypes.transmit);
         }
@@ -484,7 +484,7 @@ namespace selbevex
         void SetBinBoost(int clr)
         {
             // The menu passes tenths, so an argument of 15 gives a BinBoost of 1.5.
-            BinBoost = System.Convert.ToSingle(clr) / 10f;
+            BinBoost = clr / 10f;
             playMode = false;
             EZSetAlert("BinBoost Changed", "Now at " + BinBoost.ToString(), AlertTypes.transmit);
         }

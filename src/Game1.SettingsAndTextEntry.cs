@@ -768,7 +768,7 @@ namespace selbevex
 
                                     try
                                     {
-                                        vu = wavImgData[ctype, packnum][System.Convert.ToInt32(parentVU)];
+                                        vu = wavImgData[ctype, packnum][parentVU];
                                     }
                                     catch { }
                                 }
