@@ -39,15 +39,15 @@ namespace selbevex
                 previousRotart = currentRotary;
                 currentRotary = djheropadstate.ThumbSticks.Right.X;
 
-                float qq = currentRotary - previousRotart;
+                float rotaryChange = currentRotary - previousRotart;
 
                 prevcalcRotary = calcRotary;
                 // A frame-to-frame change of 1 or more is dropped rather than added, so a jump
                 // such as the right stick going from +1 to -1 (change of 2) does not move the
                 // running rotary total.
-                if (System.Math.Abs(qq) < 1f)
+                if (System.Math.Abs(rotaryChange) < 1f)
                 {
-                    calcRotary += qq;
+                    calcRotary += rotaryChange;
                 }
 
                 float delta = calcRotary - prevcalcRotary;
