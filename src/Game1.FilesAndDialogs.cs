@@ -503,14 +503,14 @@ namespace selbevex
         /// </summary>
         public void forgetfiles()
         {
-            for (int equalizer = 0; equalizer < fileList.Length; equalizer++)
+            for (int i = 0; i < fileList.Length; i++)
             {
-                fileList[equalizer] = "";
-                fileList[equalizer] = null;
-                fileListPretty[equalizer] = "";
-                fileListPretty[equalizer] = null;
-                fileListPrettyBlurb[equalizer] = "";
-                fileListPrettyBlurb[equalizer] = null;
+                fileList[i] = "";
+                fileList[i] = null;
+                fileListPretty[i] = "";
+                fileListPretty[i] = null;
+                fileListPrettyBlurb[i] = "";
+                fileListPrettyBlurb[i] = null;
             }
             mxfiles = -1;
             prettylistvalid = false;
