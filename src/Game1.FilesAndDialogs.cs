@@ -898,12 +898,12 @@ namespace selbevex
         /// </summary>
         public static void SetRemotePrettyDeets(string filename, string name, string deets)
         {
-            for (int protect = 0; protect < RemotefileListPretty.Length; protect++)
+            for (int i = 0; i < RemotefileListPretty.Length; i++)
             {
-                if (RemotefileList[protect] == filename)
+                if (RemotefileList[i] == filename)
                 {
-                    RemotefileListPretty[protect] = name;
-                    RemotefileListPrettyBlurb[protect] = deets;
+                    RemotefileListPretty[i] = name;
+                    RemotefileListPrettyBlurb[i] = deets;
                 }
             }
             MenuListIsValid = false;
