@@ -834,16 +834,16 @@ namespace selbevex
                 var thelist = utils.LoadFiles(saveDevice, currentDirectory);
                 thecount = thelist.Count();
                 //Get a list of file dates:
-                fileDates = thelist.Select(asshat=>asshat.DateModified).ToArray<DateTime>();
+                fileDates = thelist.Select(file=>file.DateModified).ToArray<DateTime>();
                 //Get a list of file names:
-                fileList = thelist.Select(asshat=>asshat.Filename).ToArray<string>();
+                fileList = thelist.Select(file=>file.Filename).ToArray<string>();
                 //For each item in the original list, put the song name in one array and the song details in another:
-                var blahfoo = thelist.Select(asshat => asshat.Details).ToArray<string>();
+                var details = thelist.Select(file => file.Details).ToArray<string>();
                 for (int i=0; i<thecount; i++)
                 {
                     // Song details hold "name±blurb". A missing separator gets a placeholder blurb
                     // instead of failing.
-                    var thesplitstr = blahfoo[i].Split(Convert.ToChar("±"));
+                    var thesplitstr = details[i].Split(Convert.ToChar("±"));
                     // fileListPretty is written by index up to the storage count, so it must
                     // already be at least that long.
                     fileListPretty[i] = thesplitstr[0]; 
