@@ -558,11 +558,11 @@ namespace selbevex
         {
             float t1=98;
             double ratio=t2/t1;
-            double log2=Math.Log(ratio);
+            double lnRatio=Math.Log(ratio);
             // Dividing a natural log by ln(2)/12 converts it to semitones. Multiplying by 100,
             // rounding and dividing by 100 keeps two decimal places.
-            double log2toln=log2/0.0577622689306736;
-            double semiTones=log2toln*100;            
+            double rawSemiTones=lnRatio/0.0577622689306736;
+            double semiTones=rawSemiTones*100;            
             semiTones=Math.Round(semiTones);
             semiTones/=100;
             return semiTones;
