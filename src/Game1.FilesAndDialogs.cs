@@ -685,9 +685,9 @@ namespace selbevex
         /// <summary>
         /// Static so that static members can build save paths through the shared saveDevice.
         /// </summary>
-        public static string saveDeviceBuildPath(string inp1, string inp2)
+        public static string saveDeviceBuildPath(string containerName, string fileName)
         {
-            return saveDevice.BuildPath(inp1,inp2);
+            return saveDevice.BuildPath(containerName,fileName);
         }
 
         public void purchaseFullVersion(int dummy)
