@@ -524,9 +524,7 @@ namespace selbevex
         #endregion
         private void OnShowKeyboardInputSubmitSongBlurb(int dummy)
         {
-            string input;
-            input = textEntry;
-            songblurb = input;
+            songblurb = textEntry;
             MasterSong.Blurb = songblurb;
             ShowMenu(20);
         }
