@@ -21,16 +21,16 @@ namespace selbevex
     /// </summary>
     public partial class Game1 : Microsoft.Xna.Framework.Game
     {
-        public void playmorsecode(string morse)
+        public void playmorsecode(string text)
         {
             // Each letter or digit is written as a space followed by its dots and dashes, so
             // symbols within a letter stay joined and letters are split by one space. A space in
             // the text adds one more space, which marks a word gap. Characters with no case below
             // are dropped.
             string code = "";
-            for (int i = 0; i < morse.Length; i++)
+            for (int i = 0; i < text.Length; i++)
             {
-                switch (morse.Substring(i, 1).ToUpper())
+                switch (text.Substring(i, 1).ToUpper())
                 {
                     case "A": code += " .-"; break;
                     case "B": code += " -..."; break;
