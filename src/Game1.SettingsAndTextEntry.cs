@@ -749,10 +749,10 @@ namespace selbevex
                         int VUFactor = (512 * MasterSong.Block[CurrentMasterTime, channel].loopNumber) + (128 * (MasterSong.Block[CurrentMasterTime, channel].sliceNumber - 1));
                         float finalvu = VUFactor;
                         finalvu = finalvu + (timer / MasterSong.Interval * 128);
-                        int parentVU = Convert.ToInt32(finalvu) / vures;
+                        int vuIndex = Convert.ToInt32(finalvu) / vures;
                         // A negative index means the slice number was below 1. The slice is reset
                         // to 1 and the index is worked out again.
-                        if (parentVU < 0) { parentVU = 0; MasterSong.Block[CurrentMasterTime, channel].sliceNumber = 1; VUFactor = (512 * MasterSong.Block[CurrentMasterTime, channel].loopNumber) + (128 * (MasterSong.Block[CurrentMasterTime, channel].sliceNumber - 1)); finalvu = VUFactor; finalvu = finalvu + (timer / MasterSong.Interval * 128); parentVU = Convert.ToInt32(finalvu) / vures; }
+                        if (vuIndex < 0) { vuIndex = 0; MasterSong.Block[CurrentMasterTime, channel].sliceNumber = 1; VUFactor = (512 * MasterSong.Block[CurrentMasterTime, channel].loopNumber) + (128 * (MasterSong.Block[CurrentMasterTime, channel].sliceNumber - 1)); finalvu = VUFactor; finalvu = finalvu + (timer / MasterSong.Interval * 128); vuIndex = Convert.ToInt32(finalvu) / vures; }
 
                         float vu = 0;
 
@@ -763,12 +763,12 @@ namespace selbevex
                             if (wavImg[ctype, packnum] != null)
                             {
 
-                                if (wavImgData[ctype, packnum].Length > parentVU)
+                                if (wavImgData[ctype, packnum].Length > vuIndex)
                                 {
 
                                     try
                                     {
-                                        vu = wavImgData[ctype, packnum][parentVU];
+                                        vu = wavImgData[ctype, packnum][vuIndex];
                                     }
                                     catch { }
                                 }
