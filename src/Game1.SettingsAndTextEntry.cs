@@ -707,17 +707,17 @@ namespace selbevex
         }
 
         /// <summary>
-        /// A positive dummy selects the mode to return to. Zero or less returns to mode 1. Failures
+        /// A positive mode selects the mode to return to. Zero or less returns to mode 1. Failures
         /// during the reset are ignored.
         /// </summary>
-        private void ResetToEditor(int dummy)
+        private void ResetToEditor(int mode)
         {
             try
             {
                 currentmode = 1;
-                if (dummy > 0)
+                if (mode > 0)
                 {
-                    currentmode = dummy;
+                    currentmode = mode;
                     editreentry = false;
                 }
                 creditsmode = false;
