@@ -871,15 +871,15 @@ namespace selbevex
             MenuListIsValid = false;
         }
 
-        void ToggleMuteChannel(int dummy)
+        void ToggleMuteChannel(int muteAction)
         {
-            if (dummy == 0)
+            if (muteAction == 0)
             {
                 channelMuted[cursY] = !channelMuted[cursY];
                 MenuListIsValid = false;
                 refreshSeq = true;
             }
-            if (dummy == 1)
+            if (muteAction == 1)
             {
                 // Solo mutes all 10 channels and unmutes the cursor row; 99 unmutes all and clears
                 // the solo; only 0, 1 and 99 do anything.
@@ -889,7 +889,7 @@ namespace selbevex
                 MenuListIsValid = false;
                 refreshSeq = true;
             }
-            if (dummy == 99)
+            if (muteAction == 99)
             {
                 for (int m = 0; m < 10; m++) channelMuted[m] = false;                                                
                 channelSOLO = -1;
