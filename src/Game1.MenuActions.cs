@@ -586,14 +586,14 @@ namespace selbevex
         {
             // Strips the ".EZ5" extension and any folder, so "SharedSongs\\Tune.EZ5" becomes
             // "Tune".
-            string A = inp;
-            A = A.Replace(".EZ5", "");
-            if (A.Contains("\\"))
+            string name = inp;
+            name = name.Replace(".EZ5", "");
+            if (name.Contains("\\"))
             {
-                string[] B = A.Split(System.Convert.ToChar("\\"));
-                A = B[B.Length - 1];
+                string[] parts = name.Split(System.Convert.ToChar("\\"));
+                name = parts[parts.Length - 1];
             }
-            return A;
+            return name;
         }
 
         void ShowSongNameEditor(int dummy)
