@@ -474,17 +474,17 @@ namespace selbevex
             playMode = false;
         }
 
-        void SetGap(int clr)
+        void SetGap(int gapBytes)
         {
-            Gap = clr;
+            Gap = gapBytes;
             playMode = false;
-            EZSetAlert("Gap Changed", "Now at " + clr.ToString(), AlertTypes.transmit);
+            EZSetAlert("Gap Changed", "Now at " + gapBytes.ToString(), AlertTypes.transmit);
         }
 
-        void SetBinBoost(int clr)
+        void SetBinBoost(int tenths)
         {
             // The menu passes tenths, so an argument of 15 gives a BinBoost of 1.5.
-            BinBoost = clr / 10f;
+            BinBoost = tenths / 10f;
             playMode = false;
             EZSetAlert("BinBoost Changed", "Now at " + BinBoost.ToString(), AlertTypes.transmit);
         }
