@@ -902,8 +902,7 @@ namespace selbevex
         {
             // Toggles between 6 and 20: 6.0 gives 60 and switches to 20 with ramp mode 5; 20.0
             // gives 200 and switches back to 6 with ramp mode 1. Other volumes stay.
-            int j = System.Convert.ToInt32(mastervolume * 10);
-            switch (j)
+            switch (System.Convert.ToInt32(mastervolume * 10))
             {
                 case 60: volumerampmode = 5; mastervolume = 20f; break;
                 case 200: volumerampmode = 1; mastervolume = 6f; break;
