@@ -274,36 +274,36 @@ namespace selbevex
 		{
 
             // A null entry is treated as empty so that it reaches the same alert as an empty name.
-            string N = textEntry;
-            if (N == null)
+            string name = textEntry;
+            if (name == null)
             {
-                N = "";
+                name = "";
             }
             string allowable = "abcdefghijklmnopqrstuvwyxz0192837465QWERTYUIOPASDFGHJKLZXCVBNM_- ";
-            if (N != "")
+            if (name != "")
             {
-                string N2 = "";
+                string filteredName = "";
                 // Only the first 30 typed characters are examined, and any character not in the
                 // allowed set is dropped. Typing "my song!" saves as "my song". The saved name can
                 // be at most 30 characters, and may be shorter after filtering.
-                for (int N3 = 0; N3 < N.Length; N3++)
+                for (int i = 0; i < name.Length; i++)
                 {
-                    if (N3 < 30)
+                    if (i < 30)
                     {
-                        if (allowable.IndexOf(N.Substring(N3, 1)) > -1)
+                        if (allowable.IndexOf(name.Substring(i, 1)) > -1)
                         {
-                            N2 += N.Substring(N3, 1);
+                            filteredName += name.Substring(i, 1);
                         }
                     }
                 }
-                N = N2;
+                name = filteredName;
                 // If filtering removes every character, the same alert is shown as for an empty
                 // entry.
-                if (N != "")
+                if (name != "")
                 {
 
                     NMScurrentmenu = NMSpreviousmenu;
-                    MasterSong.Name = N;
+                    MasterSong.Name = name;
                     while (Guide.IsVisible) ;
                     // The file name is built from the filtered name, so an existing file is
                     // detected by its cleaned name rather than by the raw text entered.
@@ -316,7 +316,7 @@ namespace selbevex
                     else
                     {
 
-                        DoSaveGame(N);
+                        DoSaveGame(name);
                     }
                 }
                 else
