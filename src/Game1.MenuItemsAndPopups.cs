@@ -493,9 +493,9 @@ namespace selbevex
 			}
 			// Buttons follow the keyboard rows in the order given, so with two buttons the Save
 			// button is item 5 and the Cancel button is item 6.
-			for (int N = 0; N < Buttons.Length; N++)
+			for (int i = 0; i < Buttons.Length; i++)
 			{
-				AddMenuItem(null, Buttons[N].Text, "", Buttons[N].Action, (short)Buttons[N].Argument, 0, true);
+				AddMenuItem(null, Buttons[i].Text, "", Buttons[i].Action, (short)Buttons[i].Argument, 0, true);
 			}
 
 			endmenu(true);
