@@ -614,12 +614,12 @@ namespace selbevex
 
         }
 
-        public void ShowFileList(int dummy)
+        public void ShowFileList(int keepPosition)
         {
             currentmode = 3;
             // An argument of 0 restores the scroll and selection saved by LoadSelectedFile; other
             // values keep the current ones.
-            if (dummy == 0)
+            if (keepPosition == 0)
             {
                 fileoffset = filelistoffsetremember;
                 currentMenuPos = filelistpositionremember;
