@@ -515,8 +515,8 @@ namespace selbevex
 			string hex = "";
 			foreach (char c in asciiString)
 			{
-				int tmp = c;
-				hex += String.Format("{0:x2}", Convert.ToUInt32(tmp.ToString()));
+				int code = c;
+				hex += String.Format("{0:x2}", Convert.ToUInt32(code.ToString()));
 			}
 			return hex;
 		}
