@@ -40,8 +40,8 @@ namespace selbevex
             Int16 j;
             string p;
             string[] pl;
-            Int16 zx;
-            Int16 ewe;
+            Int16 trickNumber;
+            Int16 presetNumber;
             int co;
             Int16 fl;
             string fname;
@@ -425,8 +425,8 @@ namespace selbevex
                         for (f = 0; f < 21; f++)
                         {
                             p = (string)tricknames[trickOrder[f]];
-                            zx = (Int16)trickOrder[f];
-                            AddMenuItem(trickIMG[zx], p, " ", TrickSelect, zx, 0, true);
+                            trickNumber = (Int16)trickOrder[f];
+                            AddMenuItem(trickIMG[trickNumber], p, " ", TrickSelect, trickNumber, 0, true);
                         }
 
 
@@ -447,9 +447,9 @@ namespace selbevex
 
                         }
                         // Lists presets 0 to 16, so presetName needs at least 17 entries.
-                        for (ewe = 0; ewe < 17; ewe++)
+                        for (presetNumber = 0; presetNumber < 17; presetNumber++)
                         {                          
-                            AddMenuItem(null, "Preset " + ewe + ": " + presetName[ewe], " ", AutomationPresetSelect, ewe, 0, true);
+                            AddMenuItem(null, "Preset " + presetNumber + ": " + presetName[presetNumber], " ", AutomationPresetSelect, presetNumber, 0, true);
                         }
 
 
