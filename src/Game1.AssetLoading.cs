@@ -772,21 +772,21 @@ namespace selbevex
             // The opening pause gives the receiving side time before any tone starts.
             System.Threading.Thread.Sleep(2500);
 
-            bool wvrm;
+            bool warmedUp;
             // The message box is shown only for song data, so the fixed string is sent without
             // waiting on the user.
             if (Morse_String != "001110010011100100111001010100110101010001000001010100100101010001111101010100000100100101001110010001110111110100111001001110010011100101000101010011100100010001111101")
             { Guide.BeginShowMessageBox("selbevex data send", "Waiting for valid data send", new List<string>() { "Sent Okay" }, 0, MessageBoxIcon.None, new AsyncCallback(dataSent), null); }
 
             sentOk = false;
-            wvrm = false;
+            warmedUp = false;
             // The first pass builds an instance without playing it; every later pass plays the
             // song data and waits for it to finish before the next try.
             while (sentOk == false)
             {
                 
                 inst = CreateBinaryInstance(GetBinary(false));
-                if (wvrm == true)
+                if (warmedUp == true)
                 {
                     inst.Play();
                 }
@@ -802,12 +802,12 @@ namespace selbevex
                 // data the loop runs until sentOk is set outside this method.
                 if (Morse_String == "001110010011100100111001010100110101010001000001010100100101010001111101010100000100100101001110010001110111110100111001001110010011100101000101010011100100010001111101")
                 {
-                    if (wvrm == true)
+                    if (warmedUp == true)
                     {
                         sentOk = true;
                     }
                 }
-                wvrm = true;
+                warmedUp = true;
 
                 // The one second pause spaces out repeated sends.
                 System.Threading.Thread.Sleep(1000);
