@@ -541,7 +541,7 @@ namespace selbevex
             
             // One batch carries the info bar, both text lines and the playing icon.
             spriteBatch.Begin(true);
-            Vector2 dfss = new Vector2(0, 0);
+            Vector2 logoPos = new Vector2(0, 0);
             
 
             if ((currentmode == 99)&(playMode)&showtitleinvis)
@@ -559,8 +559,8 @@ namespace selbevex
                 spriteBatch.DrawString(uberlargeText, MasterSong.Name.Replace(".EZ5",""), new Vector2(122, 698), Color.White);
             }
 
-            dfss.X = 50;
-            dfss.Y = 670;
+            logoPos.X = 50;
+            logoPos.Y = 670;
             
             if (currentlyLoading)
             {
@@ -571,7 +571,7 @@ namespace selbevex
 
             if (playMode)
             {
-                spriteBatch.Draw(ClmImage,dfss);
+                spriteBatch.Draw(ClmImage,logoPos);
             }
             spriteBatch.End();
 
