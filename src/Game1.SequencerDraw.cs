@@ -93,7 +93,7 @@ namespace selbevex
 
                     int totalXL = 0;
 
-                    int totalYL = 0;
+                    int prevXL = 0;
 
                     int prevYL = 0;
 
@@ -123,13 +123,13 @@ namespace selbevex
                         totalXL = totalXL + 30;
                         linePoint1.X = totalXL;
                         // The first point has no previous point, so it draws nothing and only
-                        // seeds totalYL and prevYL.
-                        if (totalYL > 0)
+                        // seeds prevXL and prevYL.
+                        if (prevXL > 0)
                         {
                             linePoint1.Y = midpoint - (VUArray[i] * height_mod);
                             linePoint1.X = rightEdge / 2 - (360) + totalXL;
 
-                            linePoint2.X = totalYL;
+                            linePoint2.X = prevXL;
                             linePoint2.Y = midpoint - (prevYL);
 
                             // Six lines stepped one pixel apart build a thick band. The upper
@@ -158,7 +158,7 @@ namespace selbevex
                             linePoint1.Y = midpoint - (VUArray[i] * height_mod) + 1;
                             linePoint1.X = rightEdge / 2 - (360) + totalXL;
 
-                            linePoint2.X = totalYL;
+                            linePoint2.X = prevXL;
                             linePoint2.Y = midpoint - (prevYL) + 1;
 
 
@@ -173,7 +173,7 @@ namespace selbevex
 
 
                         }
-                        totalYL = rightEdge / 2 - (360) + totalXL;
+                        prevXL = rightEdge / 2 - (360) + totalXL;
 
                         prevYL = VUArray[i] * height_mod;
 
@@ -182,7 +182,7 @@ namespace selbevex
                     {
                         totalXL = totalXL + 30;
                         linePoint1.X = totalXL;
-                        if (totalYL > 0)
+                        if (prevXL > 0)
                         {
                             // The colour steps like a counter per segment, with red carrying into
                             // green and green into blue.
@@ -205,7 +205,7 @@ namespace selbevex
                             linePoint1.Y = midpoint - (VUArray[i] * height_mod);
                             linePoint1.X = rightEdge / 2 - (360) + totalXL;
 
-                            linePoint2.X = totalYL;
+                            linePoint2.X = prevXL;
                             linePoint2.Y = midpoint - (prevYL);
 
                             for (int amp = 0; amp < 6; amp++)
@@ -232,7 +232,7 @@ namespace selbevex
                             linePoint1.Y = midpoint - (VUArray[i] * height_mod) + 1;
                             linePoint1.X = rightEdge / 2 - (360) + totalXL;
 
-                            linePoint2.X = totalYL;
+                            linePoint2.X = prevXL;
                             linePoint2.Y = midpoint - (prevYL) + 1;
 
 
@@ -246,7 +246,7 @@ namespace selbevex
 
 
                         }
-                        totalYL = rightEdge / 2 - (360) + totalXL;
+                        prevXL = rightEdge / 2 - (360) + totalXL;
 
                         prevYL = VUArray[i] * height_mod;
 
