@@ -342,10 +342,10 @@ namespace selbevex
                         this.copyStartY = this.cursY;
                         this.copyEndX = this.copyStartX;
                         this.copyEndY = this.copyStartY;
-                        this.cpif = false;
+                        this.copyBufferFilled = false;
                     }
                     if (aheld) {
-                        this.cpif = false;
+                        this.copyBufferFilled = false;
                         this.copyEndX = this.cursX + this.offset;
                         this.copyEndY = this.cursY;
                     }

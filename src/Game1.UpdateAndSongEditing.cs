@@ -524,9 +524,9 @@ namespace selbevex
 
             if (copyStartX > -1)
             {
-                // The whole-song snapshot is taken only once until cpif is cleared, so repeated
+                // The whole-song snapshot is taken only once until copyBufferFilled is cleared, so repeated
                 // pastes reuse the first copy.
-                if (cpif == false)
+                if (copyBufferFilled == false)
                 {
                     fillcopybuffer();
                 }
@@ -569,7 +569,7 @@ namespace selbevex
             }
 
             // The song is snapshot before the clear, so what was deleted can still be pasted.
-            if (cpif == false)
+            if (copyBufferFilled == false)
             {
                 fillcopybuffer();
             }
@@ -620,7 +620,7 @@ namespace selbevex
                     }
                 }
             }
-            cpif = true;
+            copyBufferFilled = true;
         }
 
         void unmuteALL()

@@ -944,7 +944,7 @@ namespace selbevex {
 
 		int loadingiconcount = 0;
 
-		bool cpif = false;
+		bool copyBufferFilled = false;
 
 		int deletecount = 0;
 		bool currentlyLoading = false;
