@@ -380,14 +380,14 @@ namespace selbevex
                     {
                         // The item list depends on cursor row, channel type and pack; YMENUpack is
                         // forced to at least 0 before it is used as an index.
-                        menutitle = ""; int cy = getCtype((int)cursY);
+                        menutitle = ""; int cy = getCtype(cursY);
 
                         if (YMENUpack < 0) YMENUpack = 0;
                         YMENUtype = getCtype(cursY);
                         // An empty name in slot 0 (the "." check catches both null and empty)
                         // means the pack's names are not loaded yet, so they are loaded before the
                         // list is built.
-                        if (wavName[0, cy, YMENUpack] + "." == ".") LoadSampleNames(cy, (int)YMENUpack, false);
+                        if (wavName[0, cy, YMENUpack] + "." == ".") LoadSampleNames(cy, YMENUpack, false);
                         beginmenu();
 
                         if (YMENUpack > -1)
@@ -424,7 +424,7 @@ namespace selbevex
                         // entries.
                         for (f = 0; f < 21; f++)
                         {
-                            p = (string)tricknames[trickOrder[f]];
+                            p = tricknames[trickOrder[f]];
                             trickNumber = (Int16)trickOrder[f];
                             AddMenuItem(trickIMG[trickNumber], p, " ", TrickSelect, trickNumber, 0, true);
                         }

@@ -1312,7 +1312,7 @@ namespace selbevex
                 }
 
                 int anchorX = contextmenu_x - 40;
-                int anchorY = (int)contextmenu_y;
+                int anchorY = contextmenu_y;
 
                 if (contextmenu_x > (rightEdge - 459))
                 {
@@ -1324,12 +1324,12 @@ namespace selbevex
                 {
                     anchorOnBottom = true;
 
-                    contextmenu_y = (int)contextmenu_y - 35 - ((contextLines + 2) * 35);
+                    contextmenu_y = contextmenu_y - 35 - ((contextLines + 2) * 35);
                 }
 
                 if (anchorOnBottom)
                 {
-                    anchorY = (int)contextmenu_y + 4 + (contextLines * 35);
+                    anchorY = contextmenu_y + 4 + (contextLines * 35);
 
 
                 }

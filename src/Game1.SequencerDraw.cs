@@ -544,11 +544,11 @@ namespace selbevex
 					{
 						if (currentmode == 2)
 						{
-							effect.DiffuseColor = (new Color((int)((byte)(autolinecolor[currentautoline].R)), (int)((byte)(autolinecolor[currentautoline].G)), (int)((byte)(autolinecolor[currentautoline].B)), autolinecolor[currentautoline].A / 4)).ToVector3();
+							effect.DiffuseColor = (new Color((int)autolinecolor[currentautoline].R, (int)autolinecolor[currentautoline].G, (int)autolinecolor[currentautoline].B, autolinecolor[currentautoline].A / 4)).ToVector3();
 						}
 						else
 						{
-							effect.DiffuseColor = (new Color((int)((byte)(autolinecolor[currentautoline].R)), (int)((byte)(autolinecolor[currentautoline].G)), (int)((byte)(autolinecolor[currentautoline].B)), autolinecolor[currentautoline].A / 2)).ToVector3();
+							effect.DiffuseColor = (new Color((int)autolinecolor[currentautoline].R, (int)autolinecolor[currentautoline].G, (int)autolinecolor[currentautoline].B, autolinecolor[currentautoline].A / 2)).ToVector3();
 						}
 					}
 
@@ -591,7 +591,7 @@ namespace selbevex
 					if (linepop == true)
 					{
 						Color col = autolinecolor[currentautoline];
-						float alpha = (float)(col.A / 255f) / 2f;
+						float alpha = (col.A / 255f) / 2f;
 						Color col2 = new Color((int)col.R, col.G, col.B);
 						effect.DiffuseColor = col2.ToVector3();
 						effect.Alpha = alpha;
