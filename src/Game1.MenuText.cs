@@ -38,7 +38,6 @@ namespace selbevex
             Int16 q;
             Int16 f;
             Int16 j;
-            string p;
             string[] pl;
             Int16 trickNumber;
             Int16 presetNumber;
@@ -424,9 +423,8 @@ namespace selbevex
                         // entries.
                         for (f = 0; f < 21; f++)
                         {
-                            p = tricknames[trickOrder[f]];
                             trickNumber = (Int16)trickOrder[f];
-                            AddMenuItem(trickIMG[trickNumber], p, " ", TrickSelect, trickNumber, 0, true);
+                            AddMenuItem(trickIMG[trickNumber], tricknames[trickOrder[f]], " ", TrickSelect, trickNumber, 0, true);
                         }
 
 
