@@ -590,7 +590,7 @@ namespace selbevex
 
                     statusbar = "";
 
-                    if (currentmode == 2)
+                    if (currentmode == Modeoption.automationControl)
                     {
                         statusbar = "Hold LB to adjust values. RB to enter edit mode.";
                         if (editreentry)

@@ -417,7 +417,7 @@ namespace selbevex
 						{
 							if ((currentmode != 99) || (playMode == false))
 							{
-								if ((grid == true) || (currentmode == 2))
+								if ((grid == true) || (currentmode == Modeoption.automationControl))
 								{
 									spriteBatch.Draw(gridPattern, newpos);
 								}
@@ -542,7 +542,7 @@ namespace selbevex
 					}
 					else
 					{
-						if (currentmode == 2)
+						if (currentmode == Modeoption.automationControl)
 						{
 							effect.DiffuseColor = (new Color((int)autolinecolor[currentautoline].R, (int)autolinecolor[currentautoline].G, (int)autolinecolor[currentautoline].B, autolinecolor[currentautoline].A / 4)).ToVector3();
 						}
