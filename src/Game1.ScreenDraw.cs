@@ -704,7 +704,7 @@ namespace selbevex
                                 }
 
 
-                                spriteBatch.Draw(dot, new Vector2((rightEdge / 2) - (32 - (maxGamers * drawPLED)), linepos.Y + 30), cd);
+                                spriteBatch.Draw(dot, new Vector2((rightEdge / 2) - (32 - (16 * drawPLED)), linepos.Y + 30), cd);
                             }
 
 
