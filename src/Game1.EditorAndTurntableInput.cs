@@ -215,11 +215,11 @@ namespace selbevex
                 if (DJHjustPressed("Up")) {
                     perfmodejustchangedsettings = true;
                     // The jump distance doubles or halves between a floor of 2 and a ceiling of
-                    // maxGamers. Integer halving of an odd value rounds down before the floor is
+                    // 16. Integer halving of an odd value rounds down before the floor is
                     // applied.
                     REQperfDistance *= 2;
-                    if (REQperfDistance > maxGamers) {
-                        REQperfDistance = maxGamers;
+                    if (REQperfDistance > 16) {
+                        REQperfDistance = 16;
                     }
                 }
                 if (DJHjustPressed("Down")) {

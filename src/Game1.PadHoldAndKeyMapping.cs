@@ -519,15 +519,15 @@ namespace selbevex
                         {
                             currentautoline++;
                         }
-                        // Autoline wraps around across 0 to maxGamers inclusive. Going past the
-                        // top returns to 0, and going below 0 goes to maxGamers.
-                        if (currentautoline > maxGamers)
+                        // Autoline wraps around across 0 to 16 inclusive. Going past the
+                        // top returns to 0, and going below 0 goes to 16.
+                        if (currentautoline > 16)
                         {
                             currentautoline = 0;
                         }
                         if (currentautoline < 0)
                         {
-                            currentautoline = maxGamers;
+                            currentautoline = 16;
                         }
 
                         break;

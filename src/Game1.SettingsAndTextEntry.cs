@@ -128,9 +128,9 @@ namespace selbevex
             // keeps a file saved under one decimal separator readable under another.
             mastervolume = Convert.ToSingle(reader.ReadLine(), CultureInfo.InvariantCulture.NumberFormat);
             currentautoline = Convert.ToInt16(reader.ReadLine());
-            // A stored automation line above maxGamers is reset to 0, so a value from a different
+            // A stored automation line above 16 is reset to 0, so a value from a different
             // setup can't select a line out of range.
-            if (currentautoline > maxGamers) { currentautoline = 0; }
+            if (currentautoline > 16) { currentautoline = 0; }
             volumerampmode = Convert.ToInt16(reader.ReadLine());
             crosshair = Convert.ToBoolean(reader.ReadLine());
             timeReplacesNumbers = Convert.ToBoolean(reader.ReadLine());
